@@ -681,7 +681,7 @@ public class BonusManager : MonoBehaviour
 		{
 			if (sm)
 			{
-				sm.play_sound(SoundItem.SoundEnum.SOUND_NO_MANA);
+				sm.play_sound(SoundItem.SoundEnum.SOUND_NO_MANA, false);
 			}
 
 			return false;
@@ -949,7 +949,7 @@ public class BonusManager : MonoBehaviour
 				SoundManager sm = SoundManager.get_instance();
 				if (sm)
 				{
-					sm.play_sound(SoundItem.SoundEnum.SOUND_BOMB_POWER);
+					sm.play_sound(SoundItem.SoundEnum.SOUND_BOMB_POWER, false);
 				}
 			}
 			else
@@ -1000,7 +1000,7 @@ public class BonusManager : MonoBehaviour
 			if (sm)
 			{
 				// activate sound for power
-				sm.play_sound(SoundItem.SoundEnum.SOUND_IRON_GRIP_POWER);
+				sm.play_sound(SoundItem.SoundEnum.SOUND_IRON_GRIP_POWER, false);
 			}
 
 			// activate fx for power
@@ -1413,7 +1413,7 @@ public class BonusManager : MonoBehaviour
 		SoundManager sm = SoundManager.get_instance();
 		if (sm)
 		{
-			sm.play_sound(SoundItem.SoundEnum.SOUND_LASER_POWER);
+			sm.play_sound(SoundItem.SoundEnum.SOUND_LASER_POWER, false);
 		}
 	}
 
@@ -1467,7 +1467,7 @@ public class BonusManager : MonoBehaviour
 		SoundManager sm = SoundManager.get_instance();
 		if (sm)
 		{
-			sm.play_sound(SoundItem.SoundEnum.SOUND_MAGNET_POWER);
+			sm.play_sound(SoundItem.SoundEnum.SOUND_MAGNET_POWER, false);
 		}
 	}
 
@@ -1719,7 +1719,7 @@ public class BonusManager : MonoBehaviour
 		Player player = Player.get_instance();
 		if (player)
 		{
-			player.increment_current_consumable(m_special_item_bonus_grabs);
+			player.increment_current_consumable(m_special_item_bonus_grabs, false);
 		}
 
 		// display message
@@ -2086,7 +2086,7 @@ public class BonusManager : MonoBehaviour
 			}
 
 			// return the claw
-			m_prize_claw_manager_ref.return_to_basket();
+			m_prize_claw_manager_ref.return_to_basket(true);
 		}
 	}
 	#endregion

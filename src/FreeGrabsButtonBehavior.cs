@@ -14,6 +14,6 @@ public class FreeGrabsButtonBehavior : MonoBehaviour
 		TapjoyAndroid.showOffers();
 		
 		GameBase game_base = GameBase.get_instance();
-	    PlayerPrefs.SetInt("TJLastGameLoaded", game_base.get_scene_number());
+	    PlayerPrefs.SetInt("Main::last_machine_played", game_base.get_scene_number());
 	}
 }

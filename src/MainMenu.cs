@@ -145,6 +145,14 @@ public class MainMenu : MonoBehaviour
             m_scene_two_unlocked = true;
         }
 		
+		// daily log-on bonus: only on a later day of a streak
+		int days_in_a_row;
+		if (process_logon_update(out days_in_a_row))
+		{
+			m_daily_bonus_manager.init(days_in_a_row);
+			m_daily_bonus_manager.give_daily_bonus(m_scene_two_unlocked);
+		}
+		
 		// welcome screen initialization
 		// Just passes a bool as to whether it is the first time someone is seeing it, so it should be shortly visible than normal
 		if (m_welcome_screen)

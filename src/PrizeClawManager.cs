@@ -114,7 +114,7 @@ public class PrizeClawManager : MonoBehaviour {
 	public void Start () {
 		ScalabilityManager.DeviceCategories device = ScalabilityManager.get_instance().get_current_device_category();
 		
-		if(device == ScalabilityManager.DeviceCategories.LOW) {
+		if(device == ScalabilityManager.DeviceCategories.DEVICE_LOW) {
 			// Low-end devices drop claw physics and reparent the claw and rope under this object
 			// so they move with it rigidly.
 			Object.Destroy(m_claw_parent.rigidbody);

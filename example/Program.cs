@@ -1,0 +1,164 @@
+// The start: does the engine's part. Registers a builder per scene, loads the scene named on the command line,
+// then runs the commands read from standard input, one a line (see README-start.md).
+using System.Globalization;
+using UnityEngine;
+
+public static class Program
+{
+	static bool s_quit;
+
+	// Ends the program once the app has quit (the game's Application.Quit, or `quit`), as on a device.
+	class QuitWatcher : MonoBehaviour
+	{
+		void OnApplicationQuit() { s_quit = true; }
+	}
+
+	public static void Main(string[] args)
+	{
+		string data = System.IO.Path.Combine(System.IO.Directory.GetCurrentDirectory(), "data");
+		int width = 800, height = 1280;
+		string scene = "MainScreen";
+		for (int i = 0; i < args.Length; ++i)
+		{
+			if (args[i] == "--data")
+				data = args[++i];
+			else if (args[i] == "--screen")
+			{
+				string[] wh = args[++i].Split('x');
+				width = int.Parse(wh[0]);
+				height = int.Parse(wh[1]);
+			}
+			else
+				scene = args[i];
+		}
+		System.IO.Directory.CreateDirectory(data);
+		Host.SetDataPath(data);
+		Host.SetScreen(width, height);
+
+		Host.RegisterScene("MainScreen", MenuScene.Build);
+		Host.RegisterScene("Loading", LoadingScene.Build);
+		// "Halloween" (machine one, scene 0) and "Harvest" (machine two, scene 1): MachineScene.cs (issue H)
+
+		GameObject watcher = new GameObject("QuitWatcher");
+		Object.DontDestroyOnLoad(watcher);
+		watcher.AddComponent<QuitWatcher>();
+
+		Host.LoadScene(scene);
+		string line;
+		while (!s_quit && (line = System.Console.ReadLine()) != null)
+		{
+			line = line.Trim();
+			if (line.Length == 0 || line.StartsWith("#"))
+				continue;
+			System.Console.WriteLine("> " + line);
+			Command(line);
+		}
+		if (!s_quit)
+			Host.Quit();
+	}
+
+	static void Command(string line)
+	{
+		string[] w = line.Split(' ', System.StringSplitOptions.RemoveEmptyEntries);
+		switch (w[0])
+		{
+			case "wait":
+				Host.Run(F(w[1]));
+				break;
+			case "press":
+				Press(line.Substring(6).Trim());
+				break;
+			case "touch":
+				Touch(new Vector2(F(w[1]), F(w[2])), F(w[3]));
+				break;
+			case "stick":
+				Stick(F(w[1]), F(w[2]), F(w[3]));
+				break;
+			case "back":
+				Input.PressKey(KeyCode.Escape);
+				Host.Frame();
+				break;
+			case "pause":
+				Host.Pause(true);
+				break;
+			case "resume":
+				Host.Pause(false);
+				break;
+			case "show":
+				Show();
+				break;
+			case "prefs":
+				Prefs();
+				break;
+			case "quit":
+				Host.Quit();
+				break;
+			default:
+				System.Console.WriteLine("unknown command: " + line);
+				break;
+		}
+	}
+
+	static float F(string s)
+	{
+		return float.Parse(s, CultureInfo.InvariantCulture);
+	}
+
+	// Taps the UI control on the active object NAME, then runs one frame so a tap's Invoke lands.
+	static void Press(string name)
+	{
+		GameObject go = GameObject.Find(name);
+		AutoSpriteControlBase control = go ? go.GetComponent<AutoSpriteControlBase>() : null;
+		if (!control)
+		{
+			System.Console.WriteLine(go ? name + " has no control" : "no active object " + name);
+			return;
+		}
+		control.Tap();
+		Host.Frame();
+	}
+
+	// A touch at pixel position: Began for one frame, held for the rest of SECONDS, Ended for one frame, then none.
+	static void Touch(Vector2 position, float seconds)
+	{
+		Input.SetTouches(new Touch(position, TouchPhase.Began));
+		Host.Frame();
+		Input.SetTouches(new Touch(position, TouchPhase.Stationary));
+		Host.Run(seconds - Time.fixedDeltaTime);
+		Input.SetTouches(new Touch(position, TouchPhase.Ended));
+		Host.Frame();
+		Input.SetTouches();
+	}
+
+	// Holds the joystick deflected by (x, y) in -1..1: a touch at that point of the joystick's square.
+	static void Stick(float x, float y, float seconds)
+	{
+		JoystickManager joystick = JoystickManager.get_instance();
+		if (!joystick)
+		{
+			System.Console.WriteLine("no joystick in this scene");
+			return;
+		}
+		Touch(joystick.get_screen_position(new Vector2(x, y)), seconds);
+	}
+
+	// The scene, each panel manager's current panel, and the text of every visible TextMesh.
+	static void Show()
+	{
+		System.Console.WriteLine("scene: " + Application.loadedLevelName);
+		foreach (UIPanelManager manager in Object.FindObjectsOfType<UIPanelManager>())
+			System.Console.WriteLine("panel " + manager.name + ": " + (manager.CurrentPanel ? manager.CurrentPanel.name : "(none)"));
+		foreach (TextMesh text in Object.FindObjectsOfType<TextMesh>())
+			if (!text.renderer || text.renderer.enabled)
+				System.Console.WriteLine("text " + text.name + ": " + text.text);
+	}
+
+	// PlayerPrefs has no listing member and its file is only written on save, so the live store is read.
+	static void Prefs()
+	{
+		System.Collections.IDictionary prefs = (System.Collections.IDictionary)typeof(PlayerPrefs)
+			.GetField("s_values", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null);
+		foreach (System.Collections.DictionaryEntry e in prefs)
+			System.Console.WriteLine(e.Key + " = " + System.Convert.ToString(e.Value, CultureInfo.InvariantCulture));
+	}
+}

@@ -1,0 +1,24 @@
+// Each test starts on an empty engine with its own PlayerPrefs folder; the engine is global, so tests run one at a time.
+using System;
+using System.IO;
+using UnityEngine;
+
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
+public abstract class EngineTest : IDisposable
+{
+	protected readonly string m_data = Path.Combine(Path.GetTempPath(), "claw-tests", Guid.NewGuid().ToString("N"));
+
+	protected EngineTest()
+	{
+		Host.SetDataPath(m_data);
+		Host.SetScreen(800, 1280);
+		Host.Reset();
+	}
+
+	public void Dispose()
+	{
+		Host.Reset();
+		Directory.Delete(m_data, true);
+	}
+}
