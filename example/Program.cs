@@ -43,7 +43,9 @@ public static class Program
 		Object.DontDestroyOnLoad(watcher);
 		watcher.AddComponent<QuitWatcher>();
 
+		// The scene appears with its first frame, which also starts what its Starts instantiated.
 		Host.LoadScene(scene);
+		Host.Frame();
 		string line;
 		while (!s_quit && (line = System.Console.ReadLine()) != null)
 		{

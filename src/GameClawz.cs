@@ -193,10 +193,10 @@ public class GameClawz : GameBase
 	private void save_all()
 	{
 		int scene = get_scene_number();
+		m_mission_manager.save_instance_data(scene);
 		m_player.save_instance_data(scene);
 		m_prize_claw_manager.save_instance_data(scene);
 		m_bonus_manager.save_instance_data(scene);
-		m_mission_manager.save_instance_data(scene);
 		m_collection_set_manager.save_instance_data(scene);
 		m_puzzle_manager.save_instance_data(scene);
 		PuzzleFrameManager puzzle_frame_manager = PuzzleFrameManager.get_instance();

@@ -16,6 +16,13 @@ public abstract class EngineTest : IDisposable
 		Host.Reset();
 	}
 
+	/// <summary>Builds a scene the way the engine loads one: fields set before Awake, then Awake, OnEnable, Start.</summary>
+	protected static void Scene(Action build)
+	{
+		Host.RegisterScene("Test", build);
+		Host.LoadScene("Test");
+	}
+
 	public void Dispose()
 	{
 		Host.Reset();
