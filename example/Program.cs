@@ -35,9 +35,7 @@ public static class Program
 		Host.SetDataPath(data);
 		Host.SetScreen(width, height);
 
-		Host.RegisterScene("MainScreen", MenuScene.Build);
-		Host.RegisterScene("Loading", LoadingScene.Build);
-		// "Halloween" (machine one, scene 0) and "Harvest" (machine two, scene 1): MachineScene.cs (issue H)
+		RegisterScenes();
 
 		GameObject watcher = new GameObject("QuitWatcher");
 		Object.DontDestroyOnLoad(watcher);
@@ -59,7 +57,16 @@ public static class Program
 			Host.Quit();
 	}
 
-	static void Command(string line)
+	// One builder per scene, as the engine's build settings list them.
+	public static void RegisterScenes()
+	{
+		Host.RegisterScene("MainScreen", MenuScene.Build);
+		Host.RegisterScene("Loading", LoadingScene.Build);
+		Host.RegisterScene("Halloween", MachineScene.Halloween); Host.RegisterScene("Harvest", MachineScene.Harvest);
+	}
+
+	// Runs one command line of the start (see README.md).
+	public static void Command(string line)
 	{
 		string[] w = line.Split(' ', System.StringSplitOptions.RemoveEmptyEntries);
 		switch (w[0])
