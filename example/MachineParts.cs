@@ -56,20 +56,18 @@ public static class MachineParts
 		return sprite;
 	}
 
-	/// <summary>An entry of one of the game's private serialized classes (owner.nested), fields set by name.</summary>
-	public static object Entry(Type owner, string nested, params object[] fields)
+	/// <summary>An array of one of the game's private serialized entry classes (owner.nested), one entry per list of
+	/// name/value field pairs.</summary>
+	public static Array Entries(Type owner, string nested, params object[][] entries)
 	{
-		object entry = Activator.CreateInstance(owner.GetNestedType(nested, BindingFlags.Public | BindingFlags.NonPublic), true);
-		Kit.Set(entry, fields);
-		return entry;
-	}
-
-	/// <summary>A typed array of such entries, for the serialized array field.</summary>
-	public static Array Entries(Type owner, string nested, params object[] entries)
-	{
-		Array array = Array.CreateInstance(owner.GetNestedType(nested, BindingFlags.Public | BindingFlags.NonPublic), entries.Length);
+		Type type = owner.GetNestedType(nested, BindingFlags.Public | BindingFlags.NonPublic);
+		Array array = Array.CreateInstance(type, entries.Length);
 		for (int i = 0; i < entries.Length; ++i)
-			array.SetValue(entries[i], i);
+		{
+			object entry = Activator.CreateInstance(type, true);
+			Kit.Set(entry, entries[i]);
+			array.SetValue(entry, i);
+		}
 		return array;
 	}
 
@@ -156,15 +154,15 @@ public static class MachineParts
 		return item;
 	}
 
-	/// <summary>A reward tier of a generic-reward bonus (coins, grabs, xp, max mana).</summary>
-	public static object Tier(int coins, int grabs, float xp, int max_mana, ItemBase.ItemType spawn = ItemBase.ItemType.ITEM_NONE)
+	/// <summary>A reward tier of a generic-reward bonus (coins, grabs, xp, max mana), doubled while x2 is on.</summary>
+	public static object[] Tier(int coins, int grabs, float xp, int max_mana)
 	{
-		return Entry(typeof(BonusItemWithGenericReward), "BonusRewardTier", "m_currency_amount", coins, "m_consumable_amount", grabs,
-			"m_xp_amount", xp, "m_max_mana_amount", max_mana, "m_spawn_item_type", spawn, "m_affected_by_double_bonus", true);
+		return new object[] { "m_currency_amount", coins, "m_consumable_amount", grabs, "m_xp_amount", xp, "m_max_mana_amount", max_mana,
+			"m_affected_by_double_bonus", true };
 	}
 
 	/// <summary>A generic-reward bonus (trade-in of a collection set, or the puzzle reward) with its tiers and their texts.</summary>
-	public static BonusItemWithGenericReward Reward(GameObject go, string name, SpriteBase icon, string[] descriptions, params object[] tiers)
+	public static BonusItemWithGenericReward Reward(GameObject go, string name, SpriteBase icon, string[] descriptions, params object[][] tiers)
 	{
 		return Kit.Add<BonusItemWithGenericReward>(go, "m_bonus_type", BonusManager.BonusTypes.BONUS_GENERIC_REWARDS,
 			"m_display_name", name, "m_trade_in_icon", icon, "m_custom_description", descriptions,

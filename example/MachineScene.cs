@@ -17,7 +17,6 @@ public static class MachineScene
 		public string Scene;                 // the code tests the name ("Halloween": two boards; "Harvest": boards counted from 1)
 		public int Index;                    // the scene number in every save key
 		public string[] Boards;              // puzzle boards
-		public int PiecesPerBoard;           // the menu counts 18 a board
 		public int FirstBoardId;             // collection id of board 0's pit pieces
 		public string[][] Sets;              // collection sets: name, then a prize per rarity, very common first
 		public (string name, float move, float ret, float instability, int cost)[] Claws;  // claws sold in the shop
@@ -26,7 +25,7 @@ public static class MachineScene
 	static readonly Values s_halloween = new Values
 	{
 		Scene = "Halloween", Index = 0,
-		Boards = new[] { "Halloween", "Christmas" }, PiecesPerBoard = 18, FirstBoardId = 0,
+		Boards = new[] { "Halloween", "Christmas" }, FirstBoardId = 0,
 		Sets = new[] {
 			new[] { "Sweets", "Candy Corn", "Lollipop", "Toffee Apple", "Chocolate Skull", "Golden Pumpkin" },
 			new[] { "Monsters", "Bat", "Ghost", "Mummy", "Werewolf", "Vampire" } },
@@ -36,7 +35,7 @@ public static class MachineScene
 	static readonly Values s_harvest = new Values
 	{
 		Scene = "Harvest", Index = 1,
-		Boards = new[] { "Harvest" }, PiecesPerBoard = 18, FirstBoardId = 1,
+		Boards = new[] { "Harvest" }, FirstBoardId = 1,
 		Sets = new[] {
 			new[] { "Farm", "Hen", "Pig", "Cow", "Horse", "Golden Goose" },
 			new[] { "Orchard", "Apple", "Pear", "Plum", "Peach", "Golden Apple" } },
@@ -48,6 +47,7 @@ public static class MachineScene
 
 	// ---- values both machines share
 
+	const int c_pieces_per_board = 18;   // as the menu counts them
 	// Coin values (a coin's identifier is its value); the first is the consolation coin, and one is above 10 (the
 	// coin shower re-rolls coins of 10 or less).
 	static readonly int[] s_coins = { 1, 5, 25 };
@@ -59,7 +59,7 @@ public static class MachineScene
 	static readonly (int amount, int cost, int level)[] s_mana_packs = { (25, 50, 0), (50, 90, 0), (75, 120, 3), (100, 150, 5) };
 	// A collection set's trade-in tiers (coins, grabs, xp, max mana), and the trade-in ranks.
 	static readonly string[] s_trade_in_texts = { "50 coins", "10 claws", "100 coins and 10 more max mana" };
-	static object[] TradeInTiers() { return new[] { Tier(50, 0, 10, 0), Tier(0, 10, 20, 0), Tier(100, 0, 50, 10) }; }
+	static readonly object[][] s_trade_in_tiers = { Tier(50, 0, 10, 0), Tier(0, 10, 20, 0), Tier(100, 0, 50, 10) };
 	static readonly BonusItemWithGenericReward.RewardTypes[] s_reward_icons = { BonusItemWithGenericReward.RewardTypes.REWARD_CURRENCY,
 		BonusItemWithGenericReward.RewardTypes.REWARD_CONSUMABLE, BonusItemWithGenericReward.RewardTypes.REWARD_EXPERIENCE,
 		BonusItemWithGenericReward.RewardTypes.REWARD_MAX_ENERGY, BonusItemWithGenericReward.RewardTypes.REWARD_ENERGY,
@@ -76,7 +76,8 @@ public static class MachineScene
 			"m_menu_scene", "MainScreen");
 		Kit.Add<Player>(Kit.Obj("Player"));
 		Kit.Add<ScalabilityManager>(Kit.Obj("ScalabilityManager"));
-		LevelManager level_manager = Kit.Add<LevelManager>(Kit.Obj("LevelManager"));
+		LevelManager level_manager = Kit.Add<LevelManager>(Kit.Obj("LevelManager"), "m_level_cap", 50, "m_xp_to_level_two", 100f,
+			"m_xp_increase_per_level", 25f, "m_consumable_limit_increase_per_level", 1);
 
 		GameObject sound = Kit.Obj("SoundManager");
 		AudioSource loops = Kit.Child<AudioSource>(sound, "Loops"), music = Kit.Child<AudioSource>(sound, "Music");
@@ -140,8 +141,8 @@ public static class MachineScene
 		ItemBase[][] pieces = new ItemBase[m.Boards.Length][];
 		for (int b = 0; b < pieces.Length; ++b)
 		{
-			pieces[b] = new ItemBase[m.PiecesPerBoard];
-			for (int i = 0; i < m.PiecesPerBoard; ++i)
+			pieces[b] = new ItemBase[c_pieces_per_board];
+			for (int i = 0; i < c_pieces_per_board; ++i)
 				pieces[b][i] = Item("Piece" + (b + m.FirstBoardId) + "_" + i, ItemBase.ItemType.ITEM_PUZZLE, i, b + m.FirstBoardId,
 					ItemBase.ItemWeight.LIGHT, false, 20);
 		}
@@ -189,9 +190,10 @@ public static class MachineScene
 		GameObject powers = Kit.Obj("Powers", main);
 		GameObject bomb = Kit.Prefab("Bomb", p => { p.AddComponent<MeshRenderer>(); Kit.Add<BonusBomb>(p); });
 		Power<BonusItemWithPrefab>(powers, "PowerBomb", Bonus.BONUS_BOMB, 10, 1, "m_bonus_prefabs", Entries(typeof(BonusItemWithPrefab),
-			"BonusPrefabContainer", Entry(typeof(BonusItemWithPrefab), "BonusPrefabContainer", "m_type", BonusItemWithPrefab.BonusPrefabTypes.BP_BOMB, "m_prefab", bomb)));
-		Scaled(Emitter(Power<BonusItemWithFloatModifier>(powers, "PowerIronGrip", Bonus.BONUS_STRONG_CLAW, 15, 1,
-			"m_float_modifiers", new float[] { 0.5f }).gameObject, "IronGripFX").gameObject);
+			"BonusPrefabContainer", new object[] { "m_type", BonusItemWithPrefab.BonusPrefabTypes.BP_BOMB, "m_prefab", bomb }));
+		BonusItem iron_grip = Power<BonusItemWithFloatModifier>(powers, "PowerIronGrip", Bonus.BONUS_STRONG_CLAW, 15, 1,
+			"m_float_modifiers", new float[] { 0.5f });   // halves the drop rolls
+		Scaled(Emitter(iron_grip.gameObject, "IronGripFX").gameObject);
 		Power<BonusItemWithGameObject>(powers, "PowerLaser", Bonus.BONUS_LASER_SIGHT, 5, 2, "m_game_objects", new[] { laser });
 		Power<BonusItemWithGameObject>(powers, "PowerMagnet", Bonus.BONUS_MAGNET_CLAW, 20, 3, "m_game_objects", new[] { magnet });
 		Power<BonusItem>(powers, "PowerAntiGravity", Bonus.BONUS_ANTI_GRAVITY, 10, 4);
@@ -255,7 +257,7 @@ public static class MachineScene
 		{
 			boards[b] = Kit.Obj(m.Boards[b] + "Board", boards_obj);
 			Kit.Add<ForceDeactivate>(boards[b]);
-			for (int i = 0; i < m.PiecesPerBoard; ++i)
+			for (int i = 0; i < c_pieces_per_board; ++i)
 			{
 				GameObject piece = At(Shown(boards[b], m.Boards[b] + "Piece" + i), 0.2f * (i % 6), -0.2f * (i / 6), 0f);
 				Kit.Add<PuzzlePiece>(piece, "m_item_base", pieces[b][i], "m_renderer", piece.GetComponent<Renderer>());
@@ -266,7 +268,7 @@ public static class MachineScene
 			Kit.Add<ForceDeactivate>(show_all[b]);
 		}
 		GameObject puzzle_spawn = At(Kit.Obj("PuzzleSpawnPoint", prizes_panel), 0f, 1f, 0f);
-		GameObject sell_manager = Kit.Obj("SellConfirmManager", prizes_panel);
+		GameObject sell_manager = Kit.Obj("SellConfirmManager");   // its own manager: not shown with the prizes panel
 		GameObject sell_panel = Panel(sell_manager, "SellConfirmPanel");
 		GameObject prize_arrow_up = Shown(prizes_panel, "PrizesArrowUp"), prize_arrow_down = Shown(prizes_panel, "PrizesArrowDown");
 		PrizesScreen prizes_screen = Kit.Add<PrizesScreen>(prizes_panel, "m_gui_camera", camera, "m_main_panel", main.GetComponent<UIPanel>(),
@@ -305,12 +307,12 @@ public static class MachineScene
 		GameObject specials = Kit.Obj("SpecialItems", bonus_obj);
 		SpriteBase base_icon = Icon("TradeInIcon");
 		BonusItem[] set_bonuses = Array.ConvertAll(m.Sets, s => (BonusItem)Reward(Kit.Obj(s[0] + "TradeIn", trade_ins), s[0] + " trade-in",
-			base_icon, s_trade_in_texts, TradeInTiers()));
+			base_icon, s_trade_in_texts, s_trade_in_tiers));
 		Kit.Add<BonusManager>(bonus_obj, "m_power_bonus_parent", powers, "m_tradein_bonus_parent", trade_ins,
 			"m_special_bonuses", Array.ConvertAll(s_gems, g => (BonusItem)Kit.Child<BonusItem>(specials, g.ToString(), "m_bonus_type", g,
 				"m_display_name", g.ToString())),
 			"m_tradein_reward_icon_map", Entries(typeof(BonusManager), "TradeInRewardIconPair", Array.ConvertAll(s_reward_icons,
-				t => Entry(typeof(BonusManager), "TradeInRewardIconPair", "m_reward_type", t, "m_trade_in_icon", Icon("TradeInIcon" + t)))),
+				t => new object[] { "m_reward_type", t, "m_trade_in_icon", Icon("TradeInIcon" + t) })),
 			"m_bonus_progress_bar", mana_bar, "m_bonus_progress_bar_top", mana_bar_top,
 			"m_starting_mana", 30, "m_max_mana", 50, "m_mana_seconds_per_regen", 30f);
 
@@ -334,8 +336,8 @@ public static class MachineScene
 		}
 
 		GameObject puzzle_obj = Kit.Obj("PuzzleManager");
-		Kit.Add<PuzzleManager>(puzzle_obj, "m_puzzle_root", boards, "m_puzzle_spawn_point", puzzle_spawn.transform,
-			"m_floor_collider", floor, "m_show_all_puzzle_pieces_button", show_all, "m_shake_magnitude", 1f);
+		Kit.Button(prizes_panel, "NextBoard", Kit.Add<PuzzleManager>(puzzle_obj, "m_puzzle_root", boards, "m_puzzle_spawn_point", puzzle_spawn.transform,
+			"m_floor_collider", floor, "m_show_all_puzzle_pieces_button", show_all, "m_shake_magnitude", 1f), "toggle_selected_puzzle");
 		Reward(puzzle_obj, "Puzzle reward", base_icon, new[] { "100 coins", "200 coins and 10 claws", "10 more max mana" },
 			Tier(100, 0, 50, 0), Tier(200, 10, 100, 0), Tier(0, 0, 100, 10));
 		Kit.Add<PuzzleFrameManager>(Kit.Obj("PuzzleFrameManager"), "m_puzzle_frame_parent", boards_obj.transform,
@@ -422,7 +424,7 @@ public static class MachineScene
 			"m_iab_prefab", Services.IAB(), "m_crosspromo_prefab", Services.CrossPromo());
 
 		// ---- what does not show at the start
-		foreach (GameObject go in new[] { menu, shop_grabs, shop_items, prizes_panel, help_panel, hideable, banner, magnet })
+		foreach (GameObject go in new[] { menu, shop_grabs, shop_items, prizes_panel, sell_panel, help_panel, hideable, banner, magnet })
 			go.SetActiveRecursively(false);
 		foreach (UIPanel panel in popups_obj.GetComponentsInChildren<UIPanel>())
 			panel.gameObject.SetActiveRecursively(false);
@@ -435,9 +437,9 @@ public static class MachineScene
 	static void Scaled(GameObject go)
 	{
 		Kit.Add<ScalabilitySettings>(go, "m_device_settings", Entries(typeof(ScalabilitySettings), "ScalabilityItem",
-			Entry(typeof(ScalabilitySettings), "ScalabilityItem", "device_type", ScalabilityManager.DeviceCategories.DEVICE_LOW, "scaling_factor", 0.5f),
-			Entry(typeof(ScalabilitySettings), "ScalabilityItem", "device_type", ScalabilityManager.DeviceCategories.DEVICE_MEDIUM, "scaling_factor", 0.75f),
-			Entry(typeof(ScalabilitySettings), "ScalabilityItem", "device_type", ScalabilityManager.DeviceCategories.DEVICE_HIGH, "scaling_factor", 1f)));
+			new object[] { "device_type", ScalabilityManager.DeviceCategories.DEVICE_LOW, "scaling_factor", 0.5f },
+			new object[] { "device_type", ScalabilityManager.DeviceCategories.DEVICE_MEDIUM, "scaling_factor", 0.75f },
+			new object[] { "device_type", ScalabilityManager.DeviceCategories.DEVICE_HIGH, "scaling_factor", 1f }));
 	}
 
 	/// <summary>A layout change for one screen ratio: target moved to a local position.</summary>

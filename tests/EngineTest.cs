@@ -23,6 +23,14 @@ public abstract class EngineTest : IDisposable
 		Host.LoadScene("Test");
 	}
 
+	/// <summary>Opens a scene as the start does: its builders registered, the scene loaded, one frame run.</summary>
+	protected static void Open(string scene)
+	{
+		Program.RegisterScenes();
+		Host.LoadScene(scene);
+		Host.Frame();
+	}
+
 	public void Dispose()
 	{
 		Host.Reset();

@@ -7,9 +7,7 @@ public class MenuTests : EngineTest
 	// The start: builders registered, the menu loaded, one frame.
 	static MainMenu Open()
 	{
-		Program.RegisterScenes();
-		Host.LoadScene("MainScreen");
-		Host.Frame();
+		Open("MainScreen");
 		return Object.FindObjectsOfType<MainMenu>()[0];
 	}
 
