@@ -23,6 +23,11 @@ public class MissionHUD : MonoBehaviour
 
 	public void init()
 	{
+		init_bar();
+	}
+
+	protected void init_bar()
+	{
 		if (m_description_text == null) Debug.LogWarning("Mission description text not hooked up to MissionHUD");
 		if (m_progress_bar == null) Debug.LogWarning("Mission progress bar not hooked up to MissionHUD");
 		reset_bar(0f);
