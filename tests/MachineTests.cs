@@ -239,6 +239,21 @@ public class MachineTests : EngineTest
 	}
 
 	[Fact]
+	public void XP_stops_at_the_level_cap_of_50()
+	{
+		PlayerPrefs.SetInt("scene0::level", 49);
+		PlayerPrefs.SetFloat("scene0::m_current_xp", 1299.5f); // 100 + 25 * 48 to level 50
+		Open("Halloween");
+		Consolation();
+		Player player = Player.get_instance();
+		Assert.Equal(50, player.get_current_level());
+		Assert.Equal(0.5f, Kit.Get<float>(player, "m_current_xp"));
+		Consolation();
+		Assert.Equal(50, player.get_current_level());
+		Assert.Equal(0.5f, Kit.Get<float>(player, "m_current_xp"));
+	}
+
+	[Fact]
 	public void Pausing_or_quitting_saves_what_was_won_and_the_next_start_loads_it_with_the_pit()
 	{
 		Open("Halloween");
