@@ -6,7 +6,6 @@ public class AutoSpriteControlBase : MonoBehaviour
 	// What a tap invokes, by name: scriptWithMethodToInvoke.Invoke(methodToInvoke, delay).
 	public MonoBehaviour scriptWithMethodToInvoke;
 	public string methodToInvoke = "";
-	public POINTER_INFO.INPUT_EVENT whenToInvoke = POINTER_INFO.INPUT_EVENT.TAP;
 	public float delay;
 
 	private bool m_control_is_enabled = true;

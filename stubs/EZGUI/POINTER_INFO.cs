@@ -3,7 +3,7 @@ using UnityEngine;
 
 public struct POINTER_INFO
 {
-	public enum INPUT_EVENT { NO_CHANGE, PRESS, RELEASE, TAP, DRAG, RELEASE_OFF }
+	public enum INPUT_EVENT { PRESS, RELEASE, TAP, DRAG, RELEASE_OFF }
 
 	public INPUT_EVENT evt;
 	public Vector3 inputDelta; // screen pixels moved this frame

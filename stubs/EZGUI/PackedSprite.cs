@@ -40,11 +40,6 @@ public class PackedSprite : SpriteBase
 		return m_playing >= 0;
 	}
 
-	public UVAnimation GetCurAnim()
-	{
-		return (m_playing >= 0 && m_playing < animations.Length) ? animations[m_playing] : null;
-	}
-
 	void Update()
 	{
 		if (m_playing < 0 || m_time_left <= 0f)

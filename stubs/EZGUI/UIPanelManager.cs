@@ -2,7 +2,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-public enum MENU_DIRECTION { Auto, Forwards, Backwards, None }
+public enum MENU_DIRECTION { Forwards }
 
 public class UIPanelBase : MonoBehaviour
 {

@@ -68,7 +68,6 @@ namespace UnityEngine
 		public Renderer renderer { get { return GetComponent<Renderer>(); } }
 		public Rigidbody rigidbody { get { return GetComponent<Rigidbody>(); } }
 		public Collider collider { get { return GetComponent<Collider>(); } }
-		public Animation animation { get { return GetComponent<Animation>(); } }
 
 		internal Component add_component(Type type, bool add_required = true)
 		{
@@ -85,7 +84,6 @@ namespace UnityEngine
 		}
 
 		public T AddComponent<T>() where T : Component { check(); return (T)add_component(typeof(T)); }
-		public Component AddComponent(Type componentType) { check(); return add_component(componentType); }
 
 		public Component GetComponent(Type type)
 		{

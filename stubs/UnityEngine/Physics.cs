@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public enum ForceMode { Force = 0, Impulse = 1, VelocityChange = 2, Acceleration = 5 }
+	public enum ForceMode { Force = 0, Impulse = 1, Acceleration = 5 }
 
 	public class Rigidbody : Component
 	{
@@ -80,7 +80,6 @@ namespace UnityEngine
 		internal Vector3 m_center = Vector3.zero;
 		internal Vector3 m_size = Vector3.one;
 
-		public Vector3 center { get { return m_center; } set { m_center = value; } }
 		public Vector3 size { get { return m_size; } set { m_size = value; } }
 		public override Bounds bounds { get { return box(m_center, m_size); } }
 	}
@@ -98,18 +97,15 @@ namespace UnityEngine
 
 		internal Collision(Collider other) { m_collider = other; }
 		public Collider collider { get { return m_collider; } }
-		public GameObject gameObject { get { return m_collider.gameObject; } }
 	}
 
 	public struct RaycastHit
 	{
 		internal Collider m_collider;
 		internal Vector3 m_point;
-		internal float m_distance;
 
 		public Collider collider { get { return m_collider; } }
 		public Vector3 point { get { return m_point; } }
-		public float distance { get { return m_distance; } }
 	}
 
 	public static class Physics
@@ -132,7 +128,6 @@ namespace UnityEngine
 				if (!ray_box(ray, c.bounds, out t) || t > distance || t >= best) continue;
 				best = t;
 				hitInfo.m_collider = c;
-				hitInfo.m_distance = t;
 				hitInfo.m_point = ray.GetPoint(t);
 			}
 			return hitInfo.m_collider != null;

@@ -77,7 +77,6 @@ namespace UnityEngine
 			if (m_positions.Count > count) m_positions.RemoveRange(count, m_positions.Count - count);
 		}
 		public void SetPosition(int index, Vector3 position) { m_positions[index] = position; }
-		public Vector3 GetPosition(int index) { return m_positions[index]; }
 	}
 
 	public class ParticleEmitter : Component
@@ -186,9 +185,6 @@ namespace UnityEngine
 			}
 		}
 
-		public bool orthographic { get { return m_orthographic; } set { m_orthographic = value; } }
-		public float orthographicSize { get { return m_orthographic_size; } set { m_orthographic_size = value; } }
-		public float fieldOfView { get { return m_field_of_view; } set { m_field_of_view = value; } }
 		public float nearClipPlane { get { return m_near; } set { m_near = value; } }
 		public int pixelHeight { get { return Screen.height; } }
 		float aspect { get { return (float)Screen.width / Screen.height; } }
