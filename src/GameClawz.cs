@@ -31,6 +31,11 @@ public class GameClawz : GameBase
 	/// </summary>
 	[SerializeField] private float m_spawn_interval = 5.0f;
 	/// <summary>
+	/// The share of the Spawner's cap that the start and the top-ups fill, leaving room for the
+	/// showers of the powers and the green gem, which spawn within the cap.
+	/// </summary>
+	[SerializeField] private float m_fill_level = 0.6f;
+	/// <summary>
 	/// Percent chances of each spawn being a puzzle piece, a prize or a special item; the rest, and
 	/// any of those that cannot spawn, are coins.
 	/// </summary>
@@ -148,7 +153,10 @@ public class GameClawz : GameBase
 			if(m_spawn_timer <= 0.0f)
 			{
 				m_spawn_timer = m_spawn_interval;
-				spawn_random_item(m_puzzle_manager, m_collection_set_manager);
+				if(m_spawner.get_number_of_spawns() < get_fill_target())
+				{
+					spawn_random_item(m_puzzle_manager, m_collection_set_manager);
+				}
 			}
 		}
 
@@ -249,7 +257,7 @@ public class GameClawz : GameBase
 	}
 
 	/// <summary>
-	/// Fills the pit up to the Spawner's caps, unless spawning is paused.
+	/// Fills the pit up to its fill level, unless spawning is paused.
 	/// </summary>
 	public void fill_world(PuzzleManager pm, CollectionSetManager csm)
 	{
@@ -257,12 +265,17 @@ public class GameClawz : GameBase
 		{
 			return;
 		}
-		// Ends when the pit is full or not even a coin can spawn; puzzle pieces do not count
+		// Ends at the fill level or when not even a coin can spawn; puzzle pieces do not count
 		// toward the total but have their own small cap.
-		while(m_spawner.get_number_of_spawns() < m_spawner.get_max_number_of_spawns() &&
+		while(m_spawner.get_number_of_spawns() < get_fill_target() &&
 			spawn_random_item(pm, csm))
 		{
 		}
+	}
+
+	private int get_fill_target()
+	{
+		return Mathf.FloorToInt(m_spawner.get_max_number_of_spawns() * m_fill_level);
 	}
 
 	/// <summary>

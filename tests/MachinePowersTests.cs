@@ -86,6 +86,25 @@ public class MachinePowersTests : EngineTest
 	}
 
 	[Fact]
+	public void The_coin_shower_adds_better_coins_to_the_pit_as_the_game_fills_it()
+	{
+		PlayerPrefs.SetInt("scene0::level", 6);
+		PlayerPrefs.SetInt("BonusManager::scene_0::current_mana", 30);
+		Open("Halloween");
+		Spawner spawner = Spawner.get_instance();
+		System.Func<int> top_coins = () => System.Array.FindAll(spawner.GetComponentsInChildren<ItemBase>(),
+			i => i.get_item_type() == ItemBase.ItemType.ITEM_COIN && i.get_item_identifier() == 25).Length;
+		int items = spawner.get_number_of_spawns(), coins = top_coins();
+		Assert.True(items < spawner.get_max_number_of_spawns(), "the pit was filled to its cap");
+
+		Program.Command("press PowerCoinShower");
+		Assert.Equal(0, Mana());
+		Program.Command("wait 3");
+		Assert.True(spawner.get_number_of_spawns() > items, "the shower added nothing");
+		Assert.True(top_coins() > coins, "the shower added no better coins");
+	}
+
+	[Fact]
 	public void Gems_fire_their_bonus_blue_adds_mana_and_white_speeds_the_claw_for_30_seconds()
 	{
 		Open("Halloween");

@@ -96,7 +96,7 @@ public class MachineTests : EngineTest
 		Assert.Equal("12/50", Text("ManaCount"));
 		Assert.Equal(1, PlayerPrefs.GetInt("Main::last_machine_played"));
 		Spawner spawner = Spawner.get_instance();
-		Assert.Equal(spawner.get_max_number_of_spawns(), spawner.get_number_of_spawns());
+		Assert.Equal(16, spawner.get_number_of_spawns());   // 60% of its cap of 28: room for the showers
 		Assert.Equal(spawner.get_number_of_spawns(), Pit().Length);
 		Assert.Equal("MainPanel", Panel());
 	}
@@ -128,8 +128,8 @@ public class MachineTests : EngineTest
 		Program.Command("press GrabButton");
 		Program.Command("wait 2");
 		Assert.Same(prize, Claw.get_current_prize_claw().get_held_item());
-		Assert.True(Claw.get_total_instability() > 1f); // shaken past dropping, but the first grabs hold on
 		Program.Command("wait 5");
+		Assert.True(Claw.get_total_instability() > 1f); // shaken past dropping on the way, but the first grabs hold on
 		Assert.True(prize == null);
 		Assert.Equal(1, Collected(1, CollectionSetManager.RarityTypes.VERY_RARE));
 		Assert.Equal("78", Text("GrabCount"));
