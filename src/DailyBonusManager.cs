@@ -177,9 +177,9 @@ public class DailyBonusManager : MonoBehaviour
 						int old_xp = PlayerPrefs.GetInt(
 							"scene" + i + "::bonus_xp", 0);
 						
-						// A scene with zero or unset XP is skipped, so experience only adds to XP
-						// that is already positive.
-						if(old_xp <= 0)
+						// Only a scene with a negative stored XP is skipped; zero or unset XP
+						// takes the amount, which the machine pays out on its next load.
+						if(old_xp < 0)
 							continue;
 						
 						PlayerPrefs.SetInt(

@@ -142,6 +142,28 @@ public class MenuTests : EngineTest
 	}
 
 	[Fact]
+	public void An_experience_bonus_goes_to_each_unlocked_machine_and_its_next_start_pays_it()
+	{
+		Stamp("midnight", System.DateTime.Today);
+		PlayerPrefs.SetInt("days_in_a_row", 3); // day four: 100 xp
+		PlayerPrefs.SetInt("Main::last_machine_played", 0);
+
+		Open();
+
+		Assert.Equal("x 100", Text("DailyBonusText"));
+		Assert.True(GameObject.Find("DailyBonusXP").renderer.enabled);
+		Assert.Equal(100, PlayerPrefs.GetInt("scene0::bonus_xp"));
+		Assert.Equal(0, PlayerPrefs.GetInt("scene1::bonus_xp")); // machine two is locked
+
+		Program.Command("press DailyBonusClose");
+		Program.Command("press PlayMachine1");
+		Program.Command("wait 0.1");
+		Assert.Equal("Halloween", Application.loadedLevelName);
+		Assert.Equal(2, Player.get_instance().get_current_level()); // 100 xp: the first level up
+		Assert.Equal(0, PlayerPrefs.GetInt("scene0::bonus_xp"));
+	}
+
+	[Fact]
 	public void The_machine_tabs_switch_the_pages_and_swap_the_icons()
 	{
 		MainMenu menu = Open();
