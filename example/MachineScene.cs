@@ -2,8 +2,9 @@
 // One builder; the two differ only in the values below. Only the objects, components and serialized values the
 // machine's jobs use; art is a blank placeholder (MachineParts.cs has the repeated shapes).
 //
-// Layout (world units): the claw's trolley starts at (0, 1.5, 0) and moves over x, z in -1..1; the basket is the
-// near-left corner (x, z below -0.6, where grabbing is off); the pit floor's top is y = 0 and items (0.2 boxes)
+// Layout (world units): the claw's trolley starts at (0, 1.5, 0) and moves over x, z in -1..1; the basket is a
+// shallow trigger on the floor of the near-left corner (x, z below -0.6, where grabbing is off), below a dropping
+// puzzle piece's spiral; the pit floor's top is y = 0 and items (0.2 boxes)
 // drop in around (0.2, 0.2).
 using System;
 using UnityEngine;
@@ -101,7 +102,7 @@ public static class MachineScene
 		Transform over_basket = At(Kit.Obj("OverBasket", machine), -0.6f, 1.5f, -0.6f).transform;
 		Transform minus_one = At(Kit.Obj("CheckMinusOneZone", machine), -0.2f, 1.5f, -0.2f).transform;
 		BoxCollider floor = Box(At(Kit.Obj("PitFloor", machine), 0f, -0.5f, 0f), 3f, 1f, 3f);
-		BoxCollider basket = Box(At(Kit.Obj("Basket", machine), -1f, 0.3f, -1f), 0.8f, 0.6f, 0.8f, true);
+		BoxCollider basket = Box(At(Kit.Obj("Basket", machine), -1f, 0.05f, -1f), 0.8f, 0.1f, 0.8f, true);
 		foreach ((string name, Vector3 at, Vector3 size) c in new[] { ("TopBack", new Vector3(0f, 1.3f, 1.3f), new Vector3(3f, 2.6f, 0.2f)),
 			("TopLeft", new Vector3(-1.3f, 1.3f, 0f), new Vector3(0.2f, 2.6f, 3f)), ("Top", new Vector3(0f, 2.7f, 0f), new Vector3(3f, 0.2f, 3f)) })
 			Box(At(Kit.Obj(c.name, machine), c.at.x, c.at.y, c.at.z), c.size.x, c.size.y, c.size.z).enabled = false;

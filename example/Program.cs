@@ -113,14 +113,15 @@ public static class Program
 		return float.Parse(s, CultureInfo.InvariantCulture);
 	}
 
-	// Taps the UI control on the active object NAME, then runs one frame so a tap's Invoke lands.
+	// Taps the UI control on the shown object NAME, then runs one frame so a tap's Invoke lands.
 	static void Press(string name)
 	{
 		GameObject go = GameObject.Find(name);
+		go = go && Shown(go) ? go : null;
 		AutoSpriteControlBase control = go ? go.GetComponent<AutoSpriteControlBase>() : null;
 		if (!control)
 		{
-			System.Console.WriteLine(go ? name + " has no control" : "no active object " + name);
+			System.Console.WriteLine(go ? name + " has no control" : "no shown object " + name);
 			return;
 		}
 		control.Tap();
@@ -158,11 +159,21 @@ public static class Program
 		foreach (UIPanelManager manager in Object.FindObjectsOfType<UIPanelManager>())
 			System.Console.WriteLine("panel " + manager.name + ": " + (manager.CurrentPanel ? manager.CurrentPanel.name : "(none)"));
 		foreach (TextMesh text in Object.FindObjectsOfType<TextMesh>())
-			if (!text.renderer || text.renderer.enabled)
+			if ((!text.renderer || text.renderer.enabled) && Shown(text.gameObject))
 				System.Console.WriteLine("text " + text.name + ": " + text.text);
 	}
 
-	// PlayerPrefs has no listing member and its file is only written on save, so the live store is read.
+	// On screen: it and all its parents are active, so what a panel that is not current holds stays hidden, however
+	// its items switch themselves on (the kit keeps such panels off screen).
+	static bool Shown(GameObject go)
+	{
+		for (Transform t = go.transform; t; t = t.parent)
+			if (!t.gameObject.active)
+				return false;
+		return true;
+	}
+
+		// PlayerPrefs has no listing member and its file is only written on save, so the live store is read.
 	static void Prefs()
 	{
 		System.Collections.IDictionary prefs = (System.Collections.IDictionary)typeof(PlayerPrefs)

@@ -369,6 +369,21 @@ public class MachinePowersTests : EngineTest
 	}
 
 	[Fact]
+	public void A_piece_still_spiralling_in_is_never_collected_by_the_basket()
+	{
+		Open("Halloween");
+		for (int i = 0; i < 4; ++i)
+		{
+			Empty();
+			ItemBase piece = Puzzles().spawn_random_puzzle_piece(true).GetComponent<ItemBase>();
+			Program.Command("wait 5.5");   // the spiral down to the floor takes 5 s
+			Assert.True(piece != null, "a piece was collected while dropping in");
+		}
+		Assert.Equal(0, Puzzles().get_num_pieces_collected(0));
+		Assert.Equal("MainPanel", Panel(GameUIManager.get_instance()));
+	}
+
+	[Fact]
 	public void Harvest_counts_its_pieces_on_board_zero_and_puts_lost_pieces_back_in_the_pool()
 	{
 		PlayerPrefs.SetInt("is_spawnable_1-p0", 0);   // no piece collected and none left to spawn

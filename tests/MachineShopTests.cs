@@ -105,7 +105,25 @@ public class MachineShopTests : EngineTest
 		Press("HUDMenuButton", "ShopButton", "ToShopItems");
 		Assert.Equal(0, PrizeClawManager.get_instance().get_current_claw_idx());
 		Assert.False(Shown("BuyClaw1"));
+		Assert.False(Shown("BuyClaw1Cost"));
 		Assert.True(Shown("BuyClaw1Owned"));
+		Assert.Equal(200, Player().get_current_bonus_currency());
+	}
+
+	[Fact]
+	public void Shop_items_and_prize_lines_show_and_take_taps_only_while_their_panel_is_current()
+	{
+		PlayerPrefs.SetInt("Player::bonus_currency", 300);
+		Open("Halloween");
+		string main = Log(() => Program.Command("show"));
+		Assert.DoesNotContain("BuyClaw", main);
+		Assert.DoesNotContain("PrizeCount", main);
+		Assert.Contains("no shown object BuyClaw1", Log(() => Press("BuyClaw1")));
+		Assert.Equal(300, Player().get_current_bonus_currency());
+
+		Press("HUDMenuButton", "ShopButton", "ToShopItems");
+		Assert.Contains("text BuyClaw1Cost: 100", Log(() => Program.Command("show")));
+		Press("BuyClaw1");
 		Assert.Equal(200, Player().get_current_bonus_currency());
 	}
 

@@ -61,6 +61,8 @@ namespace UnityEngine
 		public void SetActiveRecursively(bool state)
 		{
 			active = state;
+			if (active != state)
+				return; // an OnEnable switched it off again: its children stay as that left them
 			foreach (Transform child in m_transform.m_children.ToArray())
 				if (child.m_go) child.m_go.SetActiveRecursively(state);
 		}
