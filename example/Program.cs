@@ -1,5 +1,5 @@
-// The start: does the engine's part. Registers a builder per scene, loads the scene named on the command line,
-// then runs the commands read from standard input, one a line (see README-start.md).
+// The start: does the engine's part. Registers a builder per scene, loads the menu, the first scene as on the
+// device, then runs the commands read from standard input, one a line (see README.md).
 using System.Globalization;
 using UnityEngine;
 
@@ -17,7 +17,6 @@ public static class Program
 	{
 		string data = System.IO.Path.Combine(System.IO.Directory.GetCurrentDirectory(), "data");
 		int width = 800, height = 1280;
-		string scene = "MainScreen";
 		for (int i = 0; i < args.Length; ++i)
 		{
 			if (args[i] == "--data")
@@ -28,8 +27,6 @@ public static class Program
 				width = int.Parse(wh[0]);
 				height = int.Parse(wh[1]);
 			}
-			else
-				scene = args[i];
 		}
 		System.IO.Directory.CreateDirectory(data);
 		Host.SetDataPath(data);
@@ -42,7 +39,7 @@ public static class Program
 		watcher.AddComponent<QuitWatcher>();
 
 		// The scene appears with its first frame, which also starts what its Starts instantiated.
-		Host.LoadScene(scene);
+		Host.LoadScene("MainScreen");
 		Host.Frame();
 		string line;
 		while (!s_quit && (line = System.Console.ReadLine()) != null)
@@ -152,12 +149,26 @@ public static class Program
 		Touch(joystick.get_screen_position(new Vector2(x, y)), seconds);
 	}
 
-	// The scene, each panel manager's current panel, and the text of every visible TextMesh.
+	// The scene, the device category, each panel manager's current panel, where the screen-ratio layout put the
+	// objects it moves, and the text of every visible TextMesh.
 	static void Show()
 	{
 		System.Console.WriteLine("scene: " + Application.loadedLevelName);
+		if (ScalabilityManager.get_instance())
+			System.Console.WriteLine("device: " + ScalabilityManager.get_current_device_category_static());
 		foreach (UIPanelManager manager in Object.FindObjectsOfType<UIPanelManager>())
 			System.Console.WriteLine("panel " + manager.name + ": " + (manager.CurrentPanel ? manager.CurrentPanel.name : "(none)"));
+		System.Collections.Generic.HashSet<GameObject> moved = new System.Collections.Generic.HashSet<GameObject>();
+		foreach (AndroidResizeManager manager in Object.FindObjectsOfType<AndroidResizeManager>())
+			foreach (string list in new[] { "m_resize_list", "m_resize_list_remove_ads" })
+				foreach (AndroidResize resize in Kit.Get<AndroidResize[]>(manager, list) ?? new AndroidResize[0])
+					foreach (AndroidResizeItem item in resize.get_resize_item_list())
+						if (item.get_game_object() && moved.Add(item.get_game_object()))
+						{
+							Vector3 p = item.get_game_object().transform.localPosition;
+							System.Console.WriteLine(string.Format(CultureInfo.InvariantCulture, "layout {0}: ({1:F2}, {2:F2}, {3:F2})",
+								item.get_game_object().name, p.x, p.y, p.z));
+						}
 		foreach (TextMesh text in Object.FindObjectsOfType<TextMesh>())
 			if ((!text.renderer || text.renderer.enabled) && Shown(text.gameObject))
 				System.Console.WriteLine("text " + text.name + ": " + text.text);

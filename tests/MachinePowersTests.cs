@@ -308,6 +308,21 @@ public class MachinePowersTests : EngineTest
 	}
 
 	[Fact]
+	public void With_two_complete_lines_each_line_s_own_trade_button_trades_it_in()
+	{
+		for (int r = 0; r < 5; ++r)
+			for (int set = 0; set < 2; ++set)
+				PlayerPrefs.SetInt("scene0::Set0" + set + "::Prize0" + r + "::m_num_collected", 1);
+		Open("Halloween");
+		Program.Command("press HUDMenuButton");
+		Program.Command("press PrizesButton");
+		Program.Command("press CollectionSetUI1/TradeButton(Clone)");
+		Program.Command("press SellConfirm");
+		Assert.Equal(0, Set(1).current_tier());
+		Assert.Equal(1, Set(0).current_tier());
+	}
+
+	[Fact]
 	public void An_incomplete_line_cannot_be_traded_in()
 	{
 		PlayerPrefs.SetInt("scene0::Set00::Prize00::m_num_collected", 3);

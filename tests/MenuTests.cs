@@ -201,6 +201,24 @@ public class MenuTests : EngineTest
 	}
 
 	[Fact]
+	public void The_start_begins_at_the_menu_whatever_scene_it_is_given_and_shows_a_machine_s_device_and_layout()
+	{
+		System.IO.TextReader input = System.Console.In;
+		System.IO.TextWriter output = System.Console.Out;
+		System.IO.StringWriter log = new System.IO.StringWriter();
+		System.Console.SetIn(new System.IO.StringReader("show\npress PlayMachine1\nwait 0.1\nshow\n"));
+		System.Console.SetOut(log);
+		try { Program.Main(new[] { "--data", m_data, "--screen", "800x1280", "Harvest" }); }
+		finally { System.Console.SetIn(input); System.Console.SetOut(output); }
+
+		string[] shows = log.ToString().Split("> show");
+		Assert.Contains("scene: MainScreen", shows[1]);
+		Assert.Contains("scene: Halloween", shows[2]);
+		Assert.Contains("device: DEVICE_HIGH", shows[2]);
+		Assert.Contains("layout CoinCount: (-0.30, 0.90, 0.00)", shows[2]); // the 5:8 screen's place
+	}
+
+	[Fact]
 	public void A_locked_machine_two_shows_its_lock_message_instead_of_loading()
 	{
 		MainMenu menu = Open();

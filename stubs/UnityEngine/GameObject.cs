@@ -123,11 +123,27 @@ namespace UnityEngine
 				collect(child.m_go, include_inactive, list);
 		}
 
+		// A name with '/' is a path: the object named by its last part, under parents named by the parts before it (a
+		// leading '/' starts at a root).
 		public static GameObject Find(string name)
 		{
+			string[] path = name.Split('/');
 			foreach (GameObject go in Engine.s_objects)
-				if (go.m_active && !go.m_destroyed && !go.in_prefab && go.m_name == name) return go;
+				if (go.m_active && !go.m_destroyed && !go.in_prefab && go.on_path(path)) return go;
 			return null;
+		}
+
+		bool on_path(string[] path)
+		{
+			Transform t = m_transform;
+			for (int i = path.Length - 1; i >= 0; --i, t = t.m_parent)
+			{
+				if (i == 0 && path.Length > 1 && path[0].Length == 0)
+					return t == null;
+				if (t == null || t.m_go.m_name != path[i])
+					return false;
+			}
+			return true;
 		}
 
 		public void SendMessage(string methodName) { send_message(methodName, null, false); }
