@@ -155,7 +155,7 @@ public static class Program
 	{
 		System.Console.WriteLine("scene: " + Application.loadedLevelName);
 		if (ScalabilityManager.get_instance())
-			System.Console.WriteLine("device: " + ScalabilityManager.get_current_device_category_static());
+			System.Console.WriteLine("device: " + ScalabilityManager.get_instance().get_current_device_category());
 		foreach (UIPanelManager manager in Object.FindObjectsOfType<UIPanelManager>())
 			System.Console.WriteLine("panel " + manager.name + ": " + (manager.CurrentPanel ? manager.CurrentPanel.name : "(none)"));
 		System.Collections.Generic.HashSet<GameObject> moved = new System.Collections.Generic.HashSet<GameObject>();
@@ -163,12 +163,13 @@ public static class Program
 			foreach (string list in new[] { "m_resize_list", "m_resize_list_remove_ads" })
 				foreach (AndroidResize resize in Kit.Get<AndroidResize[]>(manager, list) ?? new AndroidResize[0])
 					foreach (AndroidResizeItem item in resize.get_resize_item_list())
-						if (item.get_game_object() && moved.Add(item.get_game_object()))
-						{
-							Vector3 p = item.get_game_object().transform.localPosition;
-							System.Console.WriteLine(string.Format(CultureInfo.InvariantCulture, "layout {0}: ({1:F2}, {2:F2}, {3:F2})",
-								item.get_game_object().name, p.x, p.y, p.z));
-						}
+					{
+						GameObject go = item.get_game_object();
+						if (!go || !moved.Add(go))
+							continue;
+						Vector3 p = go.transform.localPosition;
+						System.Console.WriteLine(string.Format(CultureInfo.InvariantCulture, "layout {0}: ({1:F2}, {2:F2}, {3:F2})", go.name, p.x, p.y, p.z));
+					}
 		foreach (TextMesh text in Object.FindObjectsOfType<TextMesh>())
 			if ((!text.renderer || text.renderer.enabled) && Shown(text.gameObject))
 				System.Console.WriteLine("text " + text.name + ": " + text.text);
@@ -184,7 +185,7 @@ public static class Program
 		return true;
 	}
 
-		// PlayerPrefs has no listing member and its file is only written on save, so the live store is read.
+	// PlayerPrefs has no listing member and its file is only written on save, so the live store is read.
 	static void Prefs()
 	{
 		System.Collections.IDictionary prefs = (System.Collections.IDictionary)typeof(PlayerPrefs)
