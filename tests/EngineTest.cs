@@ -31,6 +31,17 @@ public abstract class EngineTest : IDisposable
 		Host.Frame();
 	}
 
+	/// <summary>What the run printed: the start's `show` and the billing stand-in's answers go only to the output.</summary>
+	protected static string Log(Action run)
+	{
+		TextWriter console = Console.Out;
+		StringWriter log = new StringWriter();
+		Console.SetOut(log);
+		try { run(); }
+		finally { Console.SetOut(console); }
+		return log.ToString();
+	}
+
 	public void Dispose()
 	{
 		Host.Reset();

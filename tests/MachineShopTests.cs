@@ -30,17 +30,6 @@ public class MachineShopTests : EngineTest
 		return GameObject.Find(GameUIManager.ADS_OBJECT_NAME).GetComponent<AdMobAndroidAdapter>().banner_state;
 	}
 
-	// What the run printed: the billing stand-in reports each purchase request and its answer only in its log.
-	static string Log(System.Action run)
-	{
-		System.IO.TextWriter console = System.Console.Out;
-		System.IO.StringWriter log = new System.IO.StringWriter();
-		System.Console.SetOut(log);
-		try { run(); }
-		finally { System.Console.SetOut(console); }
-		return log.ToString();
-	}
-
 	static string[] Timers()
 	{
 		return System.Array.ConvertAll(Object.FindObjectsOfType<TimerItem>(), t => t.name);

@@ -204,14 +204,12 @@ public class MenuTests : EngineTest
 	public void The_start_begins_at_the_menu_whatever_scene_it_is_given_and_shows_a_machine_s_device_and_layout()
 	{
 		System.IO.TextReader input = System.Console.In;
-		System.IO.TextWriter output = System.Console.Out;
-		System.IO.StringWriter log = new System.IO.StringWriter();
 		System.Console.SetIn(new System.IO.StringReader("show\npress PlayMachine1\nwait 0.1\nshow\n"));
-		System.Console.SetOut(log);
-		try { Program.Main(new[] { "--data", m_data, "--screen", "800x1280", "Harvest" }); }
-		finally { System.Console.SetIn(input); System.Console.SetOut(output); }
+		string log;
+		try { log = Log(() => Program.Main(new[] { "--data", m_data, "--screen", "800x1280", "Harvest" })); }
+		finally { System.Console.SetIn(input); }
 
-		string[] shows = log.ToString().Split("> show");
+		string[] shows = log.Split("> show");
 		Assert.Contains("scene: MainScreen", shows[1]);
 		Assert.Contains("scene: Halloween", shows[2]);
 		Assert.Contains("device: DEVICE_HIGH", shows[2]);
