@@ -1366,13 +1366,10 @@ public class BonusManager : MonoBehaviour
 	}
 	
 	/// <summary>
-	/// This runs at scene init. The used message is shown then, not when the power is bought.
+	/// This runs at scene init; the used message is shown when the power is bought.
 	/// </summary>
 	void laser_sight_bonus_init()
 	{
-		// display message indicating item is used
-		MessageManager.display_message_static(MessageManager.MessageTypes.MSG_BONUS_LASER_POWER_USED); // LOCALIZE - "Lighting up a Laser"
-
 		if (m_prize_claw_manager_ref)
 		{
 			// Lowering the claw ends the laser.
@@ -1400,6 +1397,9 @@ public class BonusManager : MonoBehaviour
 	
 	void laser_sight_bonus_logic()
 	{
+		// display message indicating item is used
+		MessageManager.display_message_static(MessageManager.MessageTypes.MSG_BONUS_LASER_POWER_USED); // LOCALIZE - "Lighting up a Laser"
+
 		m_power_unlocked_used = true;
 		if (m_laser)
 		{

@@ -54,6 +54,7 @@ public class CollectionSet : MonoBehaviour, IEnumerable
             m_trade_in_icon_prefab = m_associated_bonus.get_trade_in_icon_prefab(trade_in_level);
             if (m_trade_in_icon_prefab == null)
             {
+                m_trade_in_icon_copy = null;
                 return null;
             }
             m_trade_in_icon_copy = Object.Instantiate(m_trade_in_icon_prefab) as SpriteBase;

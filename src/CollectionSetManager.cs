@@ -244,11 +244,16 @@ public class CollectionSetManager : MonoBehaviour
     }
     
     /// <summary>
-    /// With light_only set and no light set present, this loop never ends; a null slot reached in
-    /// that loop would also throw.
+    /// With light_only set, only a light set is returned; null when there is no set, or no light one.
+    /// A null slot reached in the loop would throw.
     /// </summary>
     private CollectionSet find_random_collection_set(bool light_only)
     {
+        if (m_collection_sets.Length == 0 || (light_only && !System.Array.Exists(m_collection_sets, cset => cset && cset.is_light())))
+        {
+            Debug.LogWarning("Unable to find a random collection");
+            return null;
+        }
         int collection_idx = Random.Range(0, m_collection_sets.Length);
         while (light_only && false == m_collection_sets[collection_idx].is_light())
         {

@@ -151,8 +151,7 @@ public abstract class GameBase : MonoBehaviour
 	/// <returns>The time per consumable.</returns>
 	public float get_online_time_per_consumable()
 	{
-		// The key uses "scene_" with an underscore. regen_consumables reads "scene" + scene +
-		// "::offline_regen" without one, so the two offline lookups do not share a key.
+		// The key uses "scene_" with an underscore, as the offline rate's does.
 		float time_per_consumable = PlayerPrefs.GetFloat(
 			"scene_" + get_scene_number() + "::online_regen",
 					get_default_online_time_per_consumable());
@@ -353,7 +352,7 @@ public abstract class GameBase : MonoBehaviour
 		float diff = TimeHelper.get_time_difference_in_seconds(last_ts);
 		
 		float consumable_offline_rate = PlayerPrefs.GetFloat(
-			"scene" + scene + "::offline_regen", 
+			"scene_" + scene + "::offline_regen", 
 				get_default_offline_time_per_consumable());
 		
 		consumable_offline_rate = 

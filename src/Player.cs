@@ -125,8 +125,10 @@ public class Player : MonoBehaviour
 			StartCoroutine( start_cross_promo() );
 		}
 		
-		// Decreases snap the display value straight to the real count instead of animating.
+		// Decreases snap the display value straight to the real count instead of animating; a
+		// gain animation still running ends at the new count.
 		m_current_consumable_display_count = m_current_consumables_count;
+		m_consumable_amount_target_val = m_current_consumables_count;
 		
 		PlayerPrefs.SetInt("scene" + m_current_scene + "::curr_consumables", 
 			m_current_consumables_count);
@@ -385,11 +387,10 @@ public class Player : MonoBehaviour
 
 		s_gained_xp_guard = true;
 
-		// This early return leaves the guard set, so every later gain_xp call is refused and logs
-		// an error.
 		if( !m_level_manager ) 
 		{
 			Debug.LogError("LevelManager not set up properly");
+			s_gained_xp_guard = false;
 			return 0;
 		}
 		int level_cap = m_level_manager.get_level_cap();
@@ -414,7 +415,10 @@ public class Player : MonoBehaviour
 		int levelups = 0;
 		GameUIManager game_ui = GameUIManager.get_instance();
 		// The UI gets the fill ratio before each level up, e.g. 150 xp toward 100 gives 1.5.
-		game_ui.gain_xp( m_current_xp / max_exp, m_level_manager, m_current_level );
+		if( game_ui )
+		{
+			game_ui.gain_xp( m_current_xp / max_exp, m_level_manager, m_current_level );
+		}
 		// One gain can raise several levels; leftover xp carries over. E.g. 250 xp with thresholds
 		// 100 then 120 leaves level +2 and 30 xp.
 		while(m_current_xp >= max_exp)
@@ -433,7 +437,10 @@ public class Player : MonoBehaviour
 				break;
 			}
 			max_exp = m_level_manager.get_xp_to_next( m_current_level );
-			game_ui.gain_xp( m_current_xp / max_exp, m_level_manager, m_current_level );
+			if( game_ui )
+			{
+				game_ui.gain_xp( m_current_xp / max_exp, m_level_manager, m_current_level );
+			}
 		}
 		if(levelups > 0)
 		{

@@ -867,7 +867,7 @@ public class PrizeClawManager : MonoBehaviour {
 				m_current_claw.lower_object(random_roll, false);
 				activate_event(ClawEventEnum.CLAW_ITEM_SHAKE);
 			}
-			else if (m_times_grabbed >= m_number_of_undroppable_grabs) // if we let go of a coin don't tell the game we let go of a prize
+			else if (m_times_grabbed > m_number_of_undroppable_grabs) // if we let go of a coin don't tell the game we let go of a prize
 			{
 				// if we dropped the prize then we want to go off the screen
 				m_current_claw.play_drop_prize(false);
@@ -1072,8 +1072,10 @@ public class PrizeClawManager : MonoBehaviour {
 		
 		if(m_object_container && m_object_container.transform.GetChildCount() > 0)
 		{
-			foreach(Transform t in m_object_container.transform)
+			// Backwards by index: each item re-parented leaves the container's child list.
+			for(int i = m_object_container.transform.GetChildCount() - 1; i >= 0; --i)
 			{
+				Transform t = m_object_container.transform.GetChild(i);
 				Spawner spawner = Spawner.get_instance();
 				if(spawner)
 				{

@@ -99,6 +99,12 @@ public class MachineTests : EngineTest
 		Assert.Equal(16, spawner.get_number_of_spawns());   // 60% of its cap of 28: room for the showers
 		Assert.Equal(spawner.get_number_of_spawns(), Pit().Length);
 		Assert.Equal("MainPanel", Panel());
+
+		PlayerPrefs.SetFloat("scene_1::offline_regen", 5f); // the rate the welcome panel shows: 12 grabs, not 4
+		Stamp("scene1::last_logoff", DateTime.Now.AddMinutes(-61));
+		Open("Harvest");
+		Program.Command("wait 1");
+		Assert.Equal("26", Text("GrabCount"));
 	}
 
 	[Fact]
@@ -138,11 +144,20 @@ public class MachineTests : EngineTest
 	}
 
 	[Fact]
-	public void From_the_third_grab_ever_a_shaky_grab_drops_its_prize_back_into_the_pit()
+	public void The_first_three_grabs_ever_hold_on_and_from_the_fourth_a_shaky_grab_drops_its_prize_back_into_the_pit()
 	{
 		PlayerPrefs.SetInt("PrizeClawManager::times_grabbed", 2);
 		Open("Halloween");
 		ItemBase prize = Aim("Prize1_4");
+		Program.Command("press GrabButton");
+		Program.Command("wait 7");
+		Assert.True(prize == null); // the same shaky grab, the third ever, holds on
+		Assert.Equal(1, Collected(1, CollectionSetManager.RarityTypes.VERY_RARE));
+
+		Host.Reset();
+		PlayerPrefs.SetInt("PrizeClawManager::times_grabbed", 3);
+		Open("Halloween");
+		prize = Aim("Prize1_4");
 		Program.Command("press GrabButton");
 		Program.Command("wait 7");
 
@@ -210,7 +225,7 @@ public class MachineTests : EngineTest
 	}
 
 	[Fact]
-	public void Offline_grabs_on_resume_are_capped_at_the_maximum()
+	public void Offline_grabs_on_resume_are_capped_at_the_maximum_and_a_grab_spent_as_they_count_up_stays_spent()
 	{
 		PlayerPrefs.SetInt("scene0::max_consumables", 40);
 		PlayerPrefs.SetInt("scene0::curr_consumables", 35);
@@ -218,9 +233,10 @@ public class MachineTests : EngineTest
 		Program.Command("pause");
 		Stamp("scene0::last_logoff", DateTime.Now.AddHours(-10)); // 40 grabs earned, 5 room
 		Program.Command("resume");
+		Program.Command("press GrabButton"); // spent while the count still runs up to the cap
 		Program.Command("wait 1");
-		Assert.Equal("40", Text("GrabCount"));
-		Assert.Equal(40, PlayerPrefs.GetInt("scene0::curr_consumables"));
+		Assert.Equal("39", Text("GrabCount"));
+		Assert.Equal(39, PlayerPrefs.GetInt("scene0::curr_consumables"));
 	}
 
 	[Fact]

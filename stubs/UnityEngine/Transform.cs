@@ -78,6 +78,7 @@ namespace UnityEngine
 		public void Rotate(float xAngle, float yAngle, float zAngle) { m_local_rot = m_local_rot * Quaternion.Euler(xAngle, yAngle, zAngle); }
 
 		public int GetChildCount() { return m_children.Count; }
+		public Transform GetChild(int index) { return m_children[index]; }
 
 		// Enumerates a snapshot, so the loop body may re-parent the children.
 		public IEnumerator GetEnumerator() { return m_children.ToArray().GetEnumerator(); }
