@@ -164,12 +164,12 @@ public class PuzzleManager : MonoBehaviour
 	}
 	
 	/// <summary>
-	/// Passes index as the list position to remove, so it takes the right entry only when the
-	/// spawnable list still holds every index in order.
+	/// Removes the piece's own entry from the spawnable list, wherever it stands; a piece not in
+	/// the list leaves it as it was.
 	/// </summary>
 	public GameObject spawn_specific_puzzle_piece(int board, int index)
 	{	
-		return spawn_puzzle_piece(board, index, index, false);
+		return spawn_puzzle_piece(board, index, m_spawnable_puzzle_piece_indices[board].IndexOf(index), false);
 	}
 	
 	/// <summary>
@@ -181,6 +181,11 @@ public class PuzzleManager : MonoBehaviour
 		if(can_spawn_puzzle_piece())
 		{
 			int board = get_board_priority();
+			if(m_spawnable_puzzle_piece_indices[board].Count <= 0)
+			{
+				// The chosen board has nothing left to drop: the first board that has takes its turn.
+				board = System.Array.FindIndex(m_spawnable_puzzle_piece_indices, x => x.Count > 0);
+			}
 
 			int random_index = Random.Range(0, m_spawnable_puzzle_piece_indices[board].Count);
 			return spawn_puzzle_piece(board, m_spawnable_puzzle_piece_indices[board][random_index], random_index, uses_limit);
@@ -197,7 +202,10 @@ public class PuzzleManager : MonoBehaviour
 			GameObject obj = m_spawner.spawn_puzzle_piece(m_puzzle_pieces[board][index], uses_limit);
 			if(obj)
 			{
-				m_spawnable_puzzle_piece_indices[board].RemoveAt(indexToRemove);
+				if(indexToRemove >= 0)
+				{
+					m_spawnable_puzzle_piece_indices[board].RemoveAt(indexToRemove);
+				}
 
 				StartCoroutine(puzzle_piece_spawn_fx_coroutine(obj));				
 			}
@@ -407,11 +415,11 @@ public class PuzzleManager : MonoBehaviour
 				}
 			}
 
-			// A board saved as complete starts its reward and reset on load.
+			// A board saved as complete was counted and paid when it was saved; on load it only resets.
 			if(get_num_pieces_collected(i) == get_total_num_pieces(i))
 			{
 				MessageManager.display_message_static(MessageManager.MessageTypes.MSG_PUZZLE_SCREEN_COMPLETE);
-				StartCoroutine(increment_puzzle_tier_after_delay(i));
+				StartCoroutine(increment_puzzle_tier_after_delay(i, false));
 			}
 		}
 		focus_on_this_board(m_selected_puzzle_board);
@@ -468,13 +476,17 @@ public class PuzzleManager : MonoBehaviour
 
 	/// <summary>
 	/// The count and rank change at once, but the board only resets after 10 seconds, so the
-	/// finished board stays visible that long.
+	/// finished board stays visible that long. A board completed before a save (is_new_completion
+	/// false) is neither counted nor paid again.
 	/// </summary>
-	IEnumerator increment_puzzle_tier_after_delay( int board )
+	IEnumerator increment_puzzle_tier_after_delay( int board, bool is_new_completion )
 	{
-		m_times_puzzle_completed[ board ]++;
+		if( is_new_completion )
+		{
+			m_times_puzzle_completed[ board ]++;
+		}
 		
-		if (m_tiered_reward_item)
+		if (m_tiered_reward_item && is_new_completion)
 		{
 			// Rank goes up by one and stops at the last reward tier; with 3 tiers it stays at 2.
 			m_current_puzzle_rank[ board ] = Mathf.Min(m_current_puzzle_rank[ board ] + 1, m_tiered_reward_item.get_num_trade_in_tiers() - 1);
@@ -531,7 +543,7 @@ public class PuzzleManager : MonoBehaviour
 
 		if(get_num_pieces_collected(board) == get_total_num_pieces(board))
 		{
-			StartCoroutine(increment_puzzle_tier_after_delay(board));
+			StartCoroutine(increment_puzzle_tier_after_delay(board, true));
 		}
 
         GameBase game = GameBase.get_instance();

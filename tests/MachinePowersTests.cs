@@ -384,6 +384,33 @@ public class MachinePowersTests : EngineTest
 	}
 
 	[Fact]
+	public void A_board_saved_complete_starts_over_on_the_next_start_without_being_counted_or_paid_again()
+	{
+		PlayerPrefs.SetInt("has_puzzle_pieces_0-p0", (1 << 18) - 1);   // quit within 10 s of the first completion
+		PlayerPrefs.SetInt("is_spawnable_0-p0", 0);
+		PlayerPrefs.SetInt("PuzzleManager::scene_0::times_puzzle_completed", 1);
+		PlayerPrefs.SetInt("PuzzleManager::scene_0::current_puzzle_rank", 1);
+		Open("Halloween");
+		Program.Command("wait 10");
+		Assert.Equal(0, Puzzles().get_num_pieces_collected(0));
+		Assert.Equal(1, Puzzles().get_times_puzzle_completed());
+		Assert.Equal(1, Player.get_instance().get_current_level());   // not paid the next tier's 100 xp
+		Program.Command("quit");
+		Assert.Equal(1, PlayerPrefs.GetInt("PuzzleManager::scene_0::current_puzzle_rank"));
+	}
+
+	[Fact]
+	public void A_specific_piece_takes_its_own_entry_out_of_the_pool_wherever_it_stands()
+	{
+		Open("Halloween");
+		System.Collections.Generic.List<int> pool = Kit.Get<System.Collections.Generic.List<int>[]>(Puzzles(), "m_spawnable_puzzle_piece_indices")[0];
+		var rest = pool.GetRange(2, pool.Count - 2);
+		Assert.NotNull(Puzzles().spawn_specific_puzzle_piece(0, pool[0]));
+		Assert.NotNull(Puzzles().spawn_specific_puzzle_piece(0, pool[0]));   // the pool is one shorter now
+		Assert.Equal(rest, pool);
+	}
+
+	[Fact]
 	public void A_piece_still_spiralling_in_is_never_collected_by_the_basket()
 	{
 		Open("Halloween");
