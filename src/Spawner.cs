@@ -470,9 +470,8 @@ public class Spawner : MonoBehaviour {
 		
 		writer.Write(FILE_VERSION_NUMBER);
 		
-		// The count includes destroyed entries the loop skips, so the reader can run past the
-		// written records.
-		int saved_item_count = m_instantiated_objects.Count;
+		// Only live entries are counted, as only they are written below.
+		int saved_item_count = System.Linq.Enumerable.Count(m_instantiated_objects, item => item != null);
 		
 		writer.Write(saved_item_count);
 		foreach(ItemBase item in m_instantiated_objects) {
@@ -506,7 +505,7 @@ public class Spawner : MonoBehaviour {
 		int item_id;
 		
 		if(File.Exists(path)) {
-			BinaryReader reader = new BinaryReader(File.Open(path, FileMode.Open));
+			using BinaryReader reader = new BinaryReader(File.Open(path, FileMode.Open));
 			
 			int version = reader.ReadInt32();
 			
@@ -586,7 +585,7 @@ public class Spawner : MonoBehaviour {
 			return false;
 		}
 
-		BinaryReader reader = new BinaryReader(File.Open(path, FileMode.Open));
+		using BinaryReader reader = new BinaryReader(File.Open(path, FileMode.Open));
 					
 		int version = reader.ReadInt32();
 						
