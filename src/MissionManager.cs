@@ -701,19 +701,26 @@ public class MissionManager : MonoBehaviour
         {
             int global_mission = -1;
             int normal_mission = -1;
-                // With a paused mission, the paused one is stored as the normal mission and the
-                // current one, an interrupter, is known by its prerequisite index; a paused global
-                // mission is stored as normal too.
+                // With a paused mission, the paused one is stored as the normal or the global mission
+                // it is, and the current one, an interrupter, is known by its prerequisite index or
+                // is the global mission.
                 if (m_paused_mission)
             {
-                normal_mission = m_paused_mission.get_mission_identifier();
+                if (m_paused_mission.is_global_mission())
+                {
+                    global_mission = m_paused_mission.get_mission_identifier();
+                }
+                else
+                {
+                    normal_mission = m_paused_mission.get_mission_identifier();
+                }
                 m_paused_mission.save_instance_data(scene);
             }
-            else if (m_current_mission.is_global_mission())
+            if (m_current_mission.is_global_mission())
             {
                 global_mission = m_current_mission.get_mission_identifier();
             }
-            else
+            else if (!m_paused_mission)
             {
                 normal_mission = m_current_mission.get_mission_identifier();
             }
@@ -770,6 +777,8 @@ public class MissionManager : MonoBehaviour
             }
         }
         int prerequisite_mission = PlayerPrefs.GetInt("MissionManager::scene_" + scene + "::prerequisite_mission", -1);
+        // Read before a loop reset below adds one to it and saves it.
+        m_num_times_missions_reset = PlayerPrefs.GetInt("MissionManager::scene_" + scene + "::num_times_missions_reset", m_num_times_missions_reset);
 
         BitArray normal_completion_status = UnityHelper.load_bitarray_with_prefix("MissionManager::scene_" + scene + "::normal_completion_status_", m_missions.Length, false);
         m_prerequisite_completion_status = UnityHelper.load_bitarray_with_prefix("MissionManager::scene_" + scene + "::prereq_completion_status_", m_prerequisite_missions.Length, false);
@@ -874,9 +883,9 @@ public class MissionManager : MonoBehaviour
         }
         else
         {
-            // The interrupting prerequisite resumes as current, with the normal mission, or the
-            // global one when no normal mission exists, paused behind it.
-            m_paused_mission = correct_normal_mission == null ? correct_global_mission : correct_normal_mission;
+            // The interrupting prerequisite resumes as current, with the global mission it
+            // interrupted, or else the normal mission, paused behind it.
+            m_paused_mission = correct_global_mission == null ? correct_normal_mission : correct_global_mission;
             if (MathHelper.within(prerequisite_mission, 0, m_prerequisite_missions.Length))
             {
                 m_current_mission = m_prerequisite_missions[prerequisite_mission];
@@ -908,8 +917,6 @@ public class MissionManager : MonoBehaviour
         {
             Debug.LogError("ended load with null mission!");
         }
-
-        m_num_times_missions_reset = PlayerPrefs.GetInt("MissionManager::scene_" + scene + "::num_times_missions_reset", m_num_times_missions_reset);
     }
 
     private void version_changed(int from_version, int to_version)
