@@ -82,9 +82,12 @@ public class PuzzleFrameManager : MonoBehaviour
 
 	public void load_instance_data(int scene)
 	{			
-		// With no saved value the current index is passed back in, which toggles the current frame
-		// off if one is shown.
+		// The saved frame is kept when it is already shown, as is the current one with no saved
+		// value; a saved -1 (no frame) turns the shown frame off by choosing it again.
 		int temp_frame_idx = PlayerPrefs.GetInt("PuzzleFrameManager::scene_"+scene+"::current_frame", m_current_puzzle_frame_index);
-		set_frame(temp_frame_idx);
+		if (temp_frame_idx != m_current_puzzle_frame_index)
+		{
+			set_frame(temp_frame_idx == -1 ? m_current_puzzle_frame_index : temp_frame_idx);
+		}
 	}
 }
