@@ -80,8 +80,7 @@ public class PuzzlePiece : MonoBehaviour
 		{
 			Debug.LogError("Puzzle piece " + this.gameObject.name + " has no item base connected to it.");
 		}
-
-		if (index != m_item_base.get_item_identifier())
+		else if (index != m_item_base.get_item_identifier())
 		{
 			Debug.LogError("Puzzle piece " + this.gameObject.name + " has mismatched index (" + index + " - " + m_item_base.get_item_identifier() + ").");
 		}
