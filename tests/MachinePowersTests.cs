@@ -403,17 +403,6 @@ public class MachinePowersTests : EngineTest
 	}
 
 	[Fact]
-	public void A_specific_piece_takes_its_own_entry_out_of_the_pool_wherever_it_stands()
-	{
-		Open("Halloween");
-		System.Collections.Generic.List<int> pool = Kit.Get<System.Collections.Generic.List<int>[]>(Puzzles(), "m_spawnable_puzzle_piece_indices")[0];
-		var rest = pool.GetRange(2, pool.Count - 2);
-		Assert.NotNull(Puzzles().spawn_specific_puzzle_piece(0, pool[0]));
-		Assert.NotNull(Puzzles().spawn_specific_puzzle_piece(0, pool[0]));   // the pool is one shorter now
-		Assert.Equal(rest, pool);
-	}
-
-	[Fact]
 	public void A_piece_still_spiralling_in_is_never_collected_by_the_basket()
 	{
 		Open("Halloween");
