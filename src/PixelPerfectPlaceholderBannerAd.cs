@@ -38,8 +38,9 @@ public class PixelPerfectPlaceholderBannerAd : MonoBehaviour
 		
 		position = pos;				   
 		
-		AddTriInPixelSpace(new Vector2(0, 0), new Vector2(widthInPixels, 0), new Vector2(0, heightInPixels));
-		AddTriInPixelSpace(new Vector2(0, heightInPixels), new Vector2(widthInPixels, 0), new Vector2(widthInPixels, heightInPixels));
+		// Clockwise on screen, so both triangles face the camera.
+		AddTriInPixelSpace(new Vector2(0, 0), new Vector2(0, heightInPixels), new Vector2(widthInPixels, 0));
+		AddTriInPixelSpace(new Vector2(0, heightInPixels), new Vector2(widthInPixels, heightInPixels), new Vector2(widthInPixels, 0));
 	}
 	
 	private int currentTriNumber;

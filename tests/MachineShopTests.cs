@@ -141,6 +141,22 @@ public class MachineShopTests : EngineTest
 	}
 
 	[Fact]
+	public void The_placeholder_banner_s_triangles_face_the_camera()
+	{
+		Open("Halloween");
+		Press("HUDMenuButton", "ShopButton");
+		Mesh mesh = GameObject.Find("AdBanner").GetComponent<MeshFilter>().mesh;
+		Vector3 forward = Camera.main.transform.forward;
+		for (int i = 0; i < mesh.triangles.Length; i += 3)
+		{
+			Vector3 a = mesh.vertices[mesh.triangles[i]], b = mesh.vertices[mesh.triangles[i + 1]], c = mesh.vertices[mesh.triangles[i + 2]];
+			Assert.True(Vector3.Dot(Vector3.Cross(b - a, c - a), forward) < 0f); // clockwise as the camera sees it: not culled
+			Assert.True(Vector3.Dot(mesh.normals[mesh.triangles[i]], forward) < 0f);
+		}
+		Assert.Equal(6, mesh.triangles.Length);
+	}
+
+	[Fact]
 	public void An_unpaid_ad_removal_changes_nothing_and_a_paid_one_removes_ads_for_good()
 	{
 		Open("Halloween");
