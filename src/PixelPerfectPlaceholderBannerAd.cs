@@ -46,6 +46,11 @@ public class PixelPerfectPlaceholderBannerAd : MonoBehaviour
 	private int currentTriNumber;
 	public void AddTriInPixelSpace(Vector2 pt1, Vector2 pt2, Vector2 pt3)
 	{		
+		// Each corner takes the texture at its place in the banner, e.g. the top-right corner (1, 1).
+		uvs.Add(new Vector2(pt1.x / widthInPixels, pt1.y / heightInPixels));
+		uvs.Add(new Vector2(pt2.x / widthInPixels, pt2.y / heightInPixels));
+		uvs.Add(new Vector2(pt3.x / widthInPixels, pt3.y / heightInPixels));
+		
 		pt1.x += position.x;
 		// Screen y grows upward, so this flips position.y to count from the top edge and moves
 		// down by the banner height.
@@ -73,10 +78,6 @@ public class PixelPerfectPlaceholderBannerAd : MonoBehaviour
 		normals.Add(normal);
 		normals.Add(normal);
 		normals.Add(normal);
-		
-		uvs.Add(new Vector2(0, 0));
-		uvs.Add(new Vector2(0, 1));
-		uvs.Add(new Vector2(1, 1));
 		
 		// Vertices are never shared, so each triangle adds three indices that simply follow its
 		// three vertices.
