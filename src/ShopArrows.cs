@@ -91,6 +91,12 @@ public class ShopArrows : MonoBehaviour
 		}
 	}
 	
+	// Deactivating the shop stops a running scroll before it unlocks, so the lock is freed here.
+	void OnDisable()
+	{
+		m_scroll_to_position_lerped_locked = false;
+	}
+	
 	//IENumerator to move towards a goal over a certain interval
 	private IEnumerator scroll_to_position_lerped(float amount_of_time, float scroll_to_pos)
     {

@@ -116,6 +116,17 @@ public class MachineShopTests : EngineTest
 		Assert.Equal(200, Player().get_current_bonus_currency());
 	}
 
+	[Fact]
+	public void The_shop_arrows_still_scroll_the_list_after_the_shop_closed_mid_scroll()
+	{
+		Open("Halloween");
+		Press("HUDMenuButton", "ShopButton");
+		UIScrollList list = GameObject.Find("ShopList").GetComponent<UIScrollList>();
+		Press("ShopDown", "ShopBack", "HUDMenuButton", "ShopButton", "ShopDown");
+		Program.Command("wait 1");
+		Assert.Equal(0.5f, list.ScrollPosition);
+	}
+
 	// ---- ads
 
 	[Fact]
