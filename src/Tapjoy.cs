@@ -43,10 +43,9 @@ public class Tapjoy: MonoBehaviour
         if(tapjoy_points < 1)//Guard against negative values
             return;
         int previously_added = 0;
-        // Only scene 0 and 1 records are summed; credits recorded under a higher machine index are
-        // not subtracted.
-        previously_added += PlayerPrefs.GetInt("Tapjoy::scene_0", 0);
-        previously_added += PlayerPrefs.GetInt("Tapjoy::scene_1", 0);
+        // The records of scenes 0 and 1 and of every scene up to the last machine played are summed.
+        for(int i = 0; i <= Mathf.Max(1, PlayerPrefs.GetInt("Main::last_machine_played", 0)); ++i)
+            previously_added += PlayerPrefs.GetInt("Tapjoy::scene_" + i, 0);
         int consumables_to_add = tapjoy_points - previously_added;
 
         if(consumables_to_add < 1)
