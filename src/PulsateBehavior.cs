@@ -42,7 +42,7 @@ public class PulsateBehavior : MonoBehaviour
 												bool use_time, GetIsPulsatingDelegate is_pulsing)
     {
         // Several coroutines may share one data set; only the first one animates, later ones just
-        // extend the end time and exit.
+        // extend the end time (from now, once DisablePulsating has zeroed it) and exit.
         data_set_to_use.m_pulsating_coroutines_active++;
         if (data_set_to_use.m_pulsating_coroutines_active == 1)
         {
@@ -62,7 +62,7 @@ public class PulsateBehavior : MonoBehaviour
         }
         else 
         {
-            data_set_to_use.m_pulse_end += m_pulsating_duration;
+            data_set_to_use.m_pulse_end = Mathf.Max(data_set_to_use.m_pulse_end, Time.realtimeSinceStartup) + m_pulsating_duration;
         }
         // Only the animating coroutine restores the base scale, and not after stop_pulsate_now,
         // which freezes the current scale.
