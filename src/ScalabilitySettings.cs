@@ -16,6 +16,7 @@ public class ScalabilitySettings : MonoBehaviour
 
     private float m_max_particles;
     private float m_min_particles;
+    private bool m_particles_scaled = false;
 
     private void Start() 
     {
@@ -55,6 +56,7 @@ public class ScalabilitySettings : MonoBehaviour
             m_max_particles = particle_emitter.maxEmission * get_scaling_factor();
             particle_emitter.minEmission = m_min_particles;
             particle_emitter.maxEmission = m_max_particles;
+            m_particles_scaled = true;
         }
 
         if(m_current_device_setting != null && m_current_device_setting.plays_animation == false)
@@ -92,8 +94,12 @@ public class ScalabilitySettings : MonoBehaviour
             Debug.LogError("No particle emitter on object " + gameObject.name);
             return;
         }
-        particle_emitter.minEmission = m_min_particles;
-        particle_emitter.maxEmission = m_max_particles;
+        // Before Start has scaled them the emitter keeps its own values, which Start then scales.
+        if (m_particles_scaled)
+        {
+            particle_emitter.minEmission = m_min_particles;
+            particle_emitter.maxEmission = m_max_particles;
+        }
         particle_emitter.emit = on_off;            
     }
 	
