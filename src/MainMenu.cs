@@ -221,12 +221,18 @@ public class MainMenu : MonoBehaviour
 
 	public void create_banner_sendmessage()
 	{
-		m_admob.SendMessage("create_banner");
+		if(m_admob)
+		{
+			m_admob.SendMessage("create_banner");
+		}
 	}
 
 	public void hide_banner_sendmessage()
 	{
-		m_admob.SendMessage("hide_banner", true);
+		if(m_admob)
+		{
+			m_admob.SendMessage("hide_banner", true);
+		}
 	}
 
 	public void set_up_progress_bars()
