@@ -133,14 +133,15 @@ public class TimerItem : MonoBehaviour
 		Vector3 start = transform.localPosition;
 		m_target = start + diff;
 		float t = 0.0f;
-		// t starts at 0 and stops once it reaches 1, so the last Lerp can land a little short of
-		// m_target.
+		// t starts at 0 and stops once it reaches 1; the last Lerp can land a little short of
+		// m_target, so the timer is set on it after the loop.
 		while(t < 1.0f)
 		{
 			yield return new WaitForFixedUpdate();
 			transform.localPosition = Vector3.Lerp(start, m_target, t);
 			t += Time.fixedDeltaTime / m_timer_lerp_time;
 		}
+		transform.localPosition = m_target;
 		m_move_timer_coroutine_running = false;
 	}
 	
