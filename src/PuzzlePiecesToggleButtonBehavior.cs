@@ -19,7 +19,7 @@ public class PuzzlePiecesToggleButtonBehavior : MonoBehaviour
 		// shown.
 		if (state_name == "On")
 			toggle_button.SetToggleState(1);
-		else
+		else if (toggle_button)
 			toggle_button.SetToggleState(0);
 
 		puzzle_man.toggle_all_puzzle_pieces(state_name == "On");
