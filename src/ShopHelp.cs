@@ -58,6 +58,8 @@ public class ShopHelp : MonoBehaviour
 			
 			m_forceDeactivate.stay_disabled = false;
 			m_forceDeactivate.gameObject.active = true;
+			// A timer still running from an earlier show would hide this one early.
+			StopAllCoroutines();
 			StartCoroutine(waitToDie());
 		}
 	}
