@@ -557,7 +557,7 @@ using UnityEngine;
 					JoystickManager joystick_mgr = JoystickManager.get_instance();
 					if(joystick_mgr){
 						m_current_grab_counter_text_mesh = joystick_mgr.get_current_consumable_counter();
-						for(int i = 0; i < c_number_of_blinks; i++){
+						for(int i = 0; m_current_grab_counter_text_mesh && i < c_number_of_blinks; i++){
 							m_current_grab_counter_text_mesh.renderer.enabled = !m_current_grab_counter_text_mesh.renderer.enabled;
 							yield return new WaitForSeconds(0.2f);
 						}
