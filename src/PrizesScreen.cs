@@ -762,6 +762,12 @@ public class PrizesScreen : MonoBehaviour
 		m_scroll_list.ScrollPosition = scroll_to_pos;
 	}
 	
+	// Leaving the screen stops a running scroll before it unlocks, so the lock is freed here.
+	void OnDisable()
+	{
+		m_scroll_to_position_lerped_locked = false;
+	}
+	
 	public UIPanel get_prizes_panel()
 	{
 		return m_panel;

@@ -338,6 +338,19 @@ public class MachinePowersTests : EngineTest
 	}
 
 	[Fact]
+	public void The_prizes_arrow_still_scrolls_the_list_after_the_screen_was_left_mid_scroll()
+	{
+		Open("Halloween");
+		Program.Command("press HUDMenuButton");
+		Program.Command("press PrizesButton");
+		UIScrollList list = GameObject.Find("PrizeList").GetComponent<UIScrollList>();
+		foreach (string name in new[] { "PrizesArrowDown", "PrizesBack", "HUDMenuButton", "PrizesButton", "PrizesArrowDown" })
+			Program.Command("press " + name);
+		Program.Command("wait 1");
+		Assert.Equal(0.25f, list.ScrollPosition);
+	}
+
+	[Fact]
 	public void Trade_ins_climb_to_the_last_reward_tier_advance_the_rank_and_are_saved()
 	{
 		Open("Halloween");
