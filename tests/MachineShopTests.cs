@@ -116,6 +116,17 @@ public class MachineShopTests : EngineTest
 		Assert.Equal(200, Player().get_current_bonus_currency());
 	}
 
+	[Fact]
+	public void The_shop_arrows_still_scroll_the_list_after_the_shop_closed_mid_scroll()
+	{
+		Open("Halloween");
+		Press("HUDMenuButton", "ShopButton");
+		UIScrollList list = GameObject.Find("ShopList").GetComponent<UIScrollList>();
+		Press("ShopDown", "ShopBack", "HUDMenuButton", "ShopButton", "ShopDown");
+		Program.Command("wait 1");
+		Assert.Equal(0.5f, list.ScrollPosition);
+	}
+
 	// ---- ads
 
 	[Fact]
@@ -138,6 +149,22 @@ public class MachineShopTests : EngineTest
 		Assert.Equal(AdMobAndroidAdapter.BannerState.HIDDEN, Banner());
 		Press("PrizesBack");
 		Assert.Equal(AdMobAndroidAdapter.BannerState.SHOWN, Banner());
+	}
+
+	[Fact]
+	public void The_placeholder_banner_s_triangles_face_the_camera()
+	{
+		Open("Halloween");
+		Press("HUDMenuButton", "ShopButton");
+		Mesh mesh = GameObject.Find("AdBanner").GetComponent<MeshFilter>().mesh;
+		Vector3 forward = Camera.main.transform.forward;
+		for (int i = 0; i < mesh.triangles.Length; i += 3)
+		{
+			Vector3 a = mesh.vertices[mesh.triangles[i]], b = mesh.vertices[mesh.triangles[i + 1]], c = mesh.vertices[mesh.triangles[i + 2]];
+			Assert.True(Vector3.Dot(Vector3.Cross(b - a, c - a), forward) < 0f); // clockwise as the camera sees it: not culled
+			Assert.True(Vector3.Dot(mesh.normals[mesh.triangles[i]], forward) < 0f);
+		}
+		Assert.Equal(6, mesh.triangles.Length);
 	}
 
 	[Fact]
@@ -305,6 +332,27 @@ public class MachineShopTests : EngineTest
 			GameObject.Find("CrossPromoManager").SendMessage("points_from_server", "15");
 			Assert.Equal(12, PlayerPrefs.GetInt("scene1::curr_consumables"));
 			Assert.Equal(15, PlayerPrefs.GetInt("CrossPromo Points Used"));
+		}
+		finally
+		{
+			TapjoyAndroid.set_tap_points_for_test(0);
+		}
+	}
+
+	[Fact]
+	public void Tapjoy_points_credited_to_a_machine_past_the_second_are_not_credited_again_on_resume()
+	{
+		PlayerPrefs.SetInt("Main::last_machine_played", 2);
+		PlayerPrefs.SetInt("scene2::curr_consumables", 3);
+		TapjoyAndroid.set_tap_points_for_test(4);
+		try
+		{
+			Open("MainScreen");
+			Program.Command("wait 4.1");
+			Program.Command("pause");
+			Program.Command("resume");
+			Program.Command("wait 4.1");
+			Assert.Equal(7, PlayerPrefs.GetInt("scene2::curr_consumables"));
 		}
 		finally
 		{
