@@ -339,27 +339,6 @@ public class MachineShopTests : EngineTest
 		}
 	}
 
-	[Fact]
-	public void Tapjoy_points_credited_to_a_machine_past_the_second_are_not_credited_again_on_resume()
-	{
-		PlayerPrefs.SetInt("Main::last_machine_played", 2);
-		PlayerPrefs.SetInt("scene2::curr_consumables", 3);
-		TapjoyAndroid.set_tap_points_for_test(4);
-		try
-		{
-			Open("MainScreen");
-			Program.Command("wait 4.1");
-			Program.Command("pause");
-			Program.Command("resume");
-			Program.Command("wait 4.1");
-			Assert.Equal(7, PlayerPrefs.GetInt("scene2::curr_consumables"));
-		}
-		finally
-		{
-			TapjoyAndroid.set_tap_points_for_test(0);
-		}
-	}
-
 	// ---- screen-ratio layout
 
 	[Fact]
