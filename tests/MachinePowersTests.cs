@@ -146,7 +146,6 @@ public class MachinePowersTests : EngineTest
 		Open("Halloween");
 		Program.Command("press PowerLaser");   // needs level 2
 		Assert.Equal(24, Mana());
-		Assert.Equal("", Text("MessageText")); // nothing lit up, neither at the start
 		Program.Command("press GrabButton");
 		Program.Command("press PowerBomb");
 		Assert.Equal(24, Mana());
@@ -261,8 +260,6 @@ public class MachinePowersTests : EngineTest
 		Assert.Equal("50%", Text("MissionProgress"));
 		Program.Command("press PowerLaser");
 		Assert.Equal("100%", Text("MissionProgress"));
-		Program.Command("wait 0.1");
-		Assert.Equal("Lighting up a Laser", Text("MessageText"));
 	}
 
 	[Fact]

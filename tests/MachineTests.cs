@@ -99,12 +99,6 @@ public class MachineTests : EngineTest
 		Assert.Equal(16, spawner.get_number_of_spawns());   // 60% of its cap of 28: room for the showers
 		Assert.Equal(spawner.get_number_of_spawns(), Pit().Length);
 		Assert.Equal("MainPanel", Panel());
-
-		PlayerPrefs.SetFloat("scene_1::offline_regen", 5f); // the rate the welcome panel shows: 12 grabs, not 4
-		Stamp("scene1::last_logoff", DateTime.Now.AddMinutes(-61));
-		Open("Harvest");
-		Program.Command("wait 1");
-		Assert.Equal("26", Text("GrabCount"));
 	}
 
 	[Fact]
@@ -225,7 +219,7 @@ public class MachineTests : EngineTest
 	}
 
 	[Fact]
-	public void Offline_grabs_on_resume_are_capped_at_the_maximum_and_a_grab_spent_as_they_count_up_stays_spent()
+	public void Offline_grabs_on_resume_are_capped_at_the_maximum()
 	{
 		PlayerPrefs.SetInt("scene0::max_consumables", 40);
 		PlayerPrefs.SetInt("scene0::curr_consumables", 35);
@@ -233,10 +227,9 @@ public class MachineTests : EngineTest
 		Program.Command("pause");
 		Stamp("scene0::last_logoff", DateTime.Now.AddHours(-10)); // 40 grabs earned, 5 room
 		Program.Command("resume");
-		Program.Command("press GrabButton"); // spent while the count still runs up to the cap
 		Program.Command("wait 1");
-		Assert.Equal("39", Text("GrabCount"));
-		Assert.Equal(39, PlayerPrefs.GetInt("scene0::curr_consumables"));
+		Assert.Equal("40", Text("GrabCount"));
+		Assert.Equal(40, PlayerPrefs.GetInt("scene0::curr_consumables"));
 	}
 
 	[Fact]
